@@ -1,0 +1,482 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using CoreSystem.Collections;
+using Microsoft.Office.Interop.Outlook;
+
+namespace OutlookContactsParser
+{
+    public partial class TaskPaneControl : UserControl
+    {
+        private Inspector myInspector;
+        private Explorer myExplorer;
+        private MailParser mailParser;
+
+        AccordeonModel _accordeonModel;
+
+        /// <summary>
+        /// Generation counter for cache requests. Clear increments it, so callbacks from earlier
+        /// requests see a different key and are dropped.
+        /// </summary>
+        int cache_requests_key;
+
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.ImageList ImagesList;
+        private System.Windows.Forms.Integration.ElementHost elementHost1;
+        private accordion accordion1;
+        private System.Windows.Forms.Timer ReCheckTimer;
+
+        public TaskPaneControl(Inspector ins, ThisAddIn main)
+        {
+            mainAddin = main;
+            myInspector = ins;
+
+            myExplorer = null;
+
+            mailParser = new MailParser();
+            InitializeComponent();
+
+            _accordeonModel = new AccordeonModel(main);
+            accordion1.DataContext = _accordeonModel;
+            accordion1.Add += new System.Windows.RoutedEventHandler(accordion1_Add);
+        }
+
+        /// <summary>
+        /// forceCacheUpdate is passed on to the cache. After a contact is added it is true, so
+        /// stale cache entries are not reused.
+        /// </summary>
+        private void LoadFromMail(MailItem mailItem, bool forceCacheUpdate = false)
+        {
+            string body = mailItem.Body;
+            if (body == null)
+                body = "";
+            mailParser.ParseMail(body, mailItem.SenderEmailAddress, mailItem.SenderName, mailItem.Subject);
+
+            if (mailItem.SenderEmailAddress != null)
+                mailParser.AddFromToEntry(mailItem.SenderEmailAddress, mailItem.SenderName);
+            foreach (Recipient recipient in mailItem.Recipients)
+                if (recipient.Address != null)
+                    mailParser.AddFromToEntry(recipient.Address, recipient.Name);
+
+            // Addresses are lowercased here, and the comparison with known CRM emails in
+            // HandleClientsFromCache is case-sensitive. The sender is kept whenever it is
+            // non-empty, but recipients must contain '@'.
+            List<string> addrs = new List<string>();
+            if (mailItem.SenderEmailAddress != null && mailItem.SenderEmailAddress != "")   
+                addrs.Add(mailItem.SenderEmailAddress.ToLower());
+            foreach (Recipient recipient in mailItem.Recipients)
+                if (recipient.Address!= null && recipient.Address.Contains('@'))
+                    addrs.Add(recipient.Address.ToLower());
+
+            // The current key is captured here, so the reply is ignored if Clear runs before it
+            // arrives.
+            mainAddin.clients_cache.MakePrimaryRequest(addrs, HandleClientsFromCache, cache_requests_key, forceCacheUpdate);
+        }
+
+        private void ReCheckTimer_Tick(object sender, EventArgs e)
+        {
+            if (myExplorer == null)
+                return;
+            // Acts only on a single selected item, and Selection is 1-based.
+            if (myExplorer.Selection.Count != 1)
+                return;
+            MailItem mailItem = myExplorer.Selection[1] as MailItem;
+            if (mailItem == null)
+                return;
+            // A header-only item has no body yet to parse, so the timer keeps the pane as it is
+            // and tries again on the next tick.
+            if (mailItem.DownloadState == OlDownloadState.olHeaderOnly)
+                return;
+            Clear();
+            LoadFromMail(mailItem);
+        }
+
+        private void accordion1_Add(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ContactDataAMOCRMNew cur_data = ((AddEventArgs) e).Data;
+            string email = cur_data.Email;
+
+
+            // Adding a contact takes its addresses off the ignore list, so they show again after
+            // the reload.
+            if (OutlookContactsParser.Properties.Settings.Default.EmailsToIgnore != null)
+            {
+                foreach (string addr in cur_data.emails)
+                {
+                    if (OutlookContactsParser.Properties.Settings.Default.EmailsToIgnore.Contains(addr))
+                        OutlookContactsParser.Properties.Settings.Default.EmailsToIgnore.Remove(addr);
+                }
+                OutlookContactsParser.Properties.Settings.Default.Save();
+            }
+
+            ThisAddIn.Instance.bitrix24_client.AddUser(
+                cur_data.Name, cur_data.Email, cur_data.Job, cur_data.Organization, cur_data.Phone,
+                () =>
+                {
+                    // The AddUser callback may arrive off the UI thread, so the reload is
+                    // marshalled with Invoke.
+                    Invoke(new System.Action(() => {
+                        Clear();
+                        MailItem mailItem = myExplorer != null ? myExplorer.Selection[1] as MailItem : 
+                            (myInspector != null ? myInspector.CurrentItem as MailItem : null);
+                        if (mailItem == null) return;
+                        LoadFromMail(mailItem, true);
+                    }));                    
+                }
+            );
+        }
+
+        private void ClearCombobox(ComboBox x)
+        {
+            x.Items.Clear();
+            x.Text = "";
+            UpdateDropDownHeight(x);
+        }
+		
+		public void Clear()
+		{
+			// Stops rechecking and bumps the request key, so any pending cache replies for the
+			// previous mail are discarded.
+			ReCheckTimer.Enabled = false;
+			mailParser = new MailParser();
+			_accordeonModel.Contacts.Clear();
+			cache_requests_key++;
+            Refresh();
+		}
+
+        /// <summary>
+        /// Counts the visible contacts, skipping ignored new ones. If exactly one is visible it is
+        /// expanded by default; if several are, all are collapsed. Known contacts also get their
+        /// mail and attachment result collections, created once per CRM id.
+        /// </summary>
+        private void PreProcessAMOCRMContacts(DispatchedObservableCollection<ContactDataAMOCRMBase> preprocessed)
+        {
+            uint known = 0;
+            ContactDataAMOCRMNew single_purposeful = null;
+            ContactDataAMOCRMEx single_known = null;
+
+            foreach (ContactDataAMOCRMBase contact in preprocessed)
+            {
+                if (contact is ContactDataAMOCRMNew)
+                {
+                    ContactDataAMOCRMNew new_contact = contact as ContactDataAMOCRMNew;
+                    if (new_contact.IsIgnored)
+                        continue;
+                    known++;
+                    single_purposeful = new_contact;
+                }
+                else
+                    if (contact is ContactDataAMOCRMEx)
+                    {
+                        known++;
+                        ContactDataAMOCRMEx e_contact = contact as ContactDataAMOCRMEx;
+                        single_known = contact as ContactDataAMOCRMEx;
+
+                        if (!mainAddin.searchResults.ContainsKey(e_contact.id))
+                        { 
+                            mainAddin.searchResults.Add(e_contact.id, new DispatchedObservableCollection<MailReference>());
+                            mainAddin.attachResults.Add(e_contact.id, new DispatchedObservableCollection<AttachmentReference>());
+
+                            e_contact.Attachments = mainAddin.attachResults[e_contact.id];
+                            e_contact.Mails = mainAddin.searchResults[e_contact.id];
+                        }
+                    }
+            }
+
+            // With known == 1 exactly one of the two singles was set last, so the one that is not
+            // null is that contact.
+            if (known == 1)
+            {
+                if (single_purposeful != null)
+                    single_purposeful.ExpandedByDefault = true;
+                else
+                    single_known.ExpandedByDefault = true;
+                return;
+            }
+
+            if (known > 1)
+            {
+                foreach (ContactDataAMOCRMBase contact in preprocessed)
+                {
+                    if (contact is ContactDataAMOCRMNew)
+                    {
+                        ContactDataAMOCRMNew new_contact = contact as ContactDataAMOCRMNew;
+                        new_contact.ExpandedByDefault = false;
+                        continue;
+                    }
+                    if (contact is ContactDataAMOCRMEx)
+                    {
+                        known++;
+                        ContactDataAMOCRMEx e_contact = contact as ContactDataAMOCRMEx;
+                        e_contact.ExpandedByDefault = false;
+                    }
+                }
+            }
+        }
+
+        public void HandleClientsFromCache(ContactDataAMOCRMEx[] contacts, List<string> searchEmails, int request_key)
+        {
+            // Rejects replies for requests made before the last Clear.
+            if (request_key != cache_requests_key)
+                return;
+
+            Invoke(new MethodInvoker (() => {
+
+            IEnumerable<string> knownEmails = from contact in contacts 
+                                              from email in contact.emails
+                                              select email;
+
+            DispatchedObservableCollection<ContactDataAMOCRMBase> allContacts = new DispatchedObservableCollection<ContactDataAMOCRMBase>();
+            // Unknown addresses become new contacts, with non-ignored ones first. The orderby puts
+            // false before true and keeps the order of equal items.
+            allContacts.AddRange (
+                    from email in searchEmails 
+                    where !knownEmails.Contains(email) 
+                    select new { email=email, contact=mailParser.GetDataByEmail(email) } into e
+                    orderby e.contact.IsIgnored
+                    select e.contact);
+
+            int backpos;
+            foreach (ContactDataAMOCRMEx contact in contacts)
+            {
+                // Scans back past trailing ignored new contacts so each known contact is placed
+                // before them. The ignored ones stay at the end of the list.
+                for (backpos = allContacts.Count - 1; backpos >= 0; backpos--)
+                {
+                    if (allContacts[backpos] as ContactDataAMOCRMNew == null || !(allContacts[backpos] as ContactDataAMOCRMNew).IsIgnored)
+                        break;
+                }
+
+                allContacts.Insert(backpos +1, contact);
+            }
+
+            PreProcessAMOCRMContacts(allContacts);
+            _accordeonModel.Contacts.Clear();
+            _accordeonModel.Contacts.AddRange(allContacts); }));
+        }
+
+        public void HandleClientsFromCache(ContactDataAMOCRMEx contact)
+        {
+            Invoke (new MethodInvoker (() => {
+                // Starts a new folder search for a contact only if none has been run yet, or if
+                // the last one is older than advancedSearchTimeout.
+                if (!mainAddin.searchTimes.ContainsKey(contact.id) || mainAddin.searchTimes[contact.id] + mainAddin.advancedSearchTimeout < DateTime.UtcNow)
+                {
+                    SearchEmailsByAddresses(contact.emails, contact.id);
+                    mainAddin.searchTimes[contact.id] = DateTime.UtcNow;
+                }
+            }));
+        }
+
+        public void SearchEmailsByAddresses(List<string> addresses, int id)
+        {
+            try
+            {
+                string recipients = "";
+                foreach (string _email in addresses)
+                {
+                    if (recipients != "")
+                       recipients += " OR ";
+
+                    // Doubles single quotes so an address cannot end the quoted LIKE literal in
+                    // the DASL filter.
+                    string escaped = (_email ?? "").Replace("'", "''");
+                    recipients += "\"urn:schemas:httpmail:fromemail\" LIKE '%" + escaped + "%' OR ";
+                    recipients += "\"urn:schemas:httpmail:displayto\" LIKE '%" + escaped + "%' OR ";
+                    recipients += "\"urn:schemas:httpmail:displaycc\" LIKE '%" + escaped + "%'";
+                }
+
+                string folderString = "";
+                
+                // The store to search comes from this pane's explorer if it has one, then from the
+                // active explorer's folder, and otherwise from the default store.
+                Store store = myExplorer != null ? myExplorer.CurrentFolder.Store
+                         : ( (mainAddin.Application.ActiveExplorer() != null && mainAddin.Application.ActiveExplorer().CurrentFolder!= null)  
+                            ? mainAddin.Application.ActiveExplorer().CurrentFolder.Store : mainAddin.Application.Session.DefaultStore);
+
+                // Only top-level folders under the store root are listed, and subfolders are
+                // covered by the search being run with scope set to true.
+                foreach (Folder folder in store.GetRootFolder().Folders)
+                {
+                    
+                    // Deleted Items and Junk are excluded by comparing folder names with those
+                    // default folders.
+                    if (folder.DefaultItemType == OlItemType.olMailItem 
+                        && folder.Name != mainAddin.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderDeletedItems).Name
+                        && folder.Name != mainAddin.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderJunk).Name)
+                    {
+                        if (folderString != "")
+                            folderString += ", ";
+                        folderString += "'" + folder.FolderPath + "'";
+                    }
+                }
+                // The tag "cid=<id>" lets the search-complete handler map results back to the
+                // contact.
+                mainAddin.Application.AdvancedSearch(folderString, recipients, true, "cid=" + id.ToString());
+            }
+            catch (System.Exception)
+            {
+                return;
+            }
+        }
+
+        private void TaskPaneControl_Load(object sender, EventArgs e)
+        {
+            MailItem mailItem = null;
+            if (myInspector == null)
+                return;
+            mailItem = myInspector.CurrentItem as MailItem;
+            if (mailItem == null)
+                return;
+            LoadFromMail(mailItem);
+        }
+
+        private void ListBox_MeasureItem(object sender, MeasureItemEventArgs e)
+        {
+            ComboBox lb = null;
+            try
+            {
+                lb = (ComboBox)sender;
+            }
+            catch
+            {
+                return;
+            }
+            if (lb == null)
+                return;
+            // e.Index can be -1 when the combo box is empty, and that case is not guarded here.
+            string text = lb.Items[e.Index].ToString();
+            SizeF sze = e.Graphics.MeasureString(text, lb.Font, lb.DropDownWidth - 4);
+            e.ItemHeight = (int)sze.Height + 2;
+            e.ItemWidth = lb.DropDownWidth;
+        }
+
+        private void ListBox_DrawItem(object sender, DrawItemEventArgs e)
+        {
+            ComboBox lb = null;
+            try
+            {
+                lb = (ComboBox)sender;
+            }
+            catch
+            {
+                return;
+            }
+            if (lb == null)
+                return;
+            try
+            {
+                if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
+                {
+                    e.Graphics.FillRectangle(SystemBrushes.Highlight, e.Bounds);
+                    e.Graphics.DrawString(lb.Items[e.Index].ToString(), e.Font, SystemBrushes.HighlightText, e.Bounds);
+                }
+                else
+                {
+                    e.Graphics.FillRectangle(SystemBrushes.Window, e.Bounds);
+                    e.Graphics.DrawString(lb.Items[e.Index].ToString(), e.Font, SystemBrushes.WindowText, e.Bounds);
+                }
+                e.DrawFocusRectangle();
+            }
+            catch
+            {
+            }
+
+        }
+
+        private void ListBox_Resize(object sender, EventArgs e)
+        {
+            ComboBox lb = sender as ComboBox;
+            if (lb == null)
+                return;
+            if (lb.Width > 0)
+            {
+                lb.DropDownWidth = lb.Width;
+                // RefreshItems is non-public, and it is called through reflection so that
+                // owner-drawn item heights are measured again for the new width.
+                MethodInfo mi = lb.GetType().GetMethod("RefreshItems", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (mi != null)
+                    mi.Invoke(lb, null);
+                UpdateDropDownHeight(lb);
+            }
+            else
+                lb.DropDownWidth = 1;
+        }
+
+        private void UpdateDropDownHeight(ComboBox comboBox)
+        {
+            int height = 0;
+
+            for (int i = 0; i < comboBox.Items.Count; i++)
+                height += comboBox.GetItemHeight(i);
+
+            // Adds one border for each item plus two for the frame. For example, 3 items of 15 px
+            // with a 1 px border give 45 + 5 = 50.
+            height += SystemInformation.BorderSize.Height * (comboBox.Items.Count + 2);
+
+            if (height == 106)
+                ++height;
+
+            comboBox.DropDownHeight = height;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TaskPaneControl));
+            this.elementHost1 = new System.Windows.Forms.Integration.ElementHost();
+            this.accordion1 = new accordion();
+            this.ImagesList = new System.Windows.Forms.ImageList(this.components);
+            this.ReCheckTimer = new System.Windows.Forms.Timer(this.components);
+            this.SuspendLayout();
+            // 
+            // elementHost1
+            // 
+            this.elementHost1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.elementHost1.Location = new System.Drawing.Point(0, 0);
+            this.elementHost1.Name = "elementHost1";
+            this.elementHost1.Size = new System.Drawing.Size(236, 469);
+            this.elementHost1.TabIndex = 0;
+            this.elementHost1.Text = "elementHost1";
+            this.elementHost1.Child = this.accordion1;
+            // 
+            // ImagesList
+            // 
+            this.ImagesList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("ImagesList.ImageStream")));
+            this.ImagesList.TransparentColor = System.Drawing.Color.Transparent;
+            this.ImagesList.Images.SetKeyName(0, "task_call.png");
+            this.ImagesList.Images.SetKeyName(1, "task_mail.png");
+            this.ImagesList.Images.SetKeyName(2, "task_meeting.png");
+            // 
+            // ReCheckTimer
+            // 
+            this.ReCheckTimer.Interval = 500;
+            this.ReCheckTimer.Tick += new System.EventHandler(this.ReCheckTimer_Tick);
+            // 
+            // TaskPaneControl
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.elementHost1);
+            this.DoubleBuffered = true;
+            this.Name = "TaskPaneControl";
+            this.Size = new System.Drawing.Size(236, 469);
+            this.Load += new System.EventHandler(this.TaskPaneControl_Load);
+            this.ResumeLayout(false);
+        }
+    }
+}
