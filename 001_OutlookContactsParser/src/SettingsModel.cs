@@ -216,7 +216,7 @@ namespace OutlookContactsParser
                     settings.Save();
 
                     ThisAddIn.Instance.LicenseKey = LicenseKey;
-                    ThisAddIn.Instance.ConnectionState = ConnectionResult.State;
+                    ThisAddIn.Instance.ConnectionState = (Bitrix24Authenticator.AuthenticationResult.ResultState)ConnectionResult.State;
 
                     Close?.Invoke();
                 }

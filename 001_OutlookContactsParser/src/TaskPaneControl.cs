@@ -10,10 +10,8 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using CoreSystem;
 using CoreSystem.Collections;
-using CoreSystem.Information;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json.Linq;
-using NMailParser;
 using OutlookContactsParser.Properties;
 using Application = Microsoft.Office.Interop.Outlook.Application;
 using TextBox = System.Windows.Controls.TextBox;
@@ -22,6 +20,7 @@ namespace OutlookContactsParser
 {
     public partial class TaskPaneControl : UserControl
     {
+        ThisAddIn mainAddin;
         Inspector myInspector;
 		Explorer myExplorer;
 		MailParser mailParser;
@@ -92,6 +91,17 @@ namespace OutlookContactsParser
 				Clear();
 				LoadFromMail(selectedItem);
 			}
+		}
+
+		/// <summary>
+		/// Called when the explorer's selection changes: the pane follows that explorer, and the
+		/// timer loads the selected mail once it is downloaded.
+		/// </summary>
+		public void SelectionChanged(Explorer explorer)
+		{
+			myExplorer = explorer;
+			mainAddin.taskPaneControl = this;
+			ReCheckTimer.Enabled = true;
 		}
 
         private void accordion1_Add(object sender, System.Windows.RoutedEventArgs e)

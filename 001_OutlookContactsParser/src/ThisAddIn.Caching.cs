@@ -26,6 +26,7 @@ namespace OutlookContactsParser
         /// _thread runs SendRequestsToAmoCRM until need_stop is set. wait_event wakes it when a CRM
         /// round trip finishes or when Finish is called.
         /// </summary>
+        ThisAddIn main;
         Thread _thread;
         bool need_stop;
         AutoResetEvent wait_event;

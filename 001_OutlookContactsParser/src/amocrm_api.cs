@@ -94,6 +94,7 @@ namespace OutlookContactsParser
 		/// Shared by every request helper; MakeOAuthRequest puts the bearer header on it, so API
 		/// calls carry a token only after a sign-in or refresh has returned one.
 		/// </summary>
+		private ThisAddIn _parent;
 		private CookieAwareWebClient wb;
 		private System.Threading.Thread _thread;
 		/// <summary>

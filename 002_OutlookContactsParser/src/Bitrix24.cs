@@ -678,6 +678,7 @@ namespace OutlookContactsParser
             m_bitrixTaskQueue.CompleteAdding();
         }
 
+        private ThisAddIn m_addIn;
         private Thread m_bitrixThread;
         private volatile bool m_stopThread = false;
         private BlockingCollection<VoidCallback> m_bitrixTaskQueue;

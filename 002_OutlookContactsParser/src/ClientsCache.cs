@@ -28,6 +28,7 @@ namespace OutlookContactsParser
         /// </summary>
         private readonly TimeSpan MaxCRMTimeout = new TimeSpan(0, 0, 15);
 
+        private ThisAddIn main;
         private Thread _thread;
         private bool need_stop = false;
         private AutoResetEvent wait_event = new AutoResetEvent(false); 

@@ -9,6 +9,8 @@ namespace OutlookContactsParser
     public delegate void VoidCallback();
     public delegate void AddEventHandler(object sender, AddEventArgs args);
     public delegate void DetailedContactCallback(ContactDataAMOCRMEx contact);
+    public delegate void TextCallback(string text);
+    public delegate void DoubleTextAndDictionaryCallback(JArray leads, Dictionary<int, string> users, Dictionary<int, string> statuses);
     /// <summary>
     /// States of the contact side panel; implicit values follow declaration order.
     /// </summary>

@@ -25,7 +25,7 @@ using MSOUtil = Microsoft.Office.Core;
 
 namespace OutlookContactsParser
 {		
-	public class ContactDataAMOCRM : ContactDataAMOCRMBase, INotifyPropertyChanged
+	public partial class ContactDataAMOCRM : ContactDataAMOCRMBase, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Stays -1 when the JSON has no ID.

@@ -7,7 +7,7 @@ using System.Globalization;
 
 namespace OutlookContactsParser
 {
-	public class ContactDataAMOCRMEx : ContactDataAMOCRM
+	public partial class ContactDataAMOCRMEx : ContactDataAMOCRM
 	{
 		private bool _expandedByDefault;
 

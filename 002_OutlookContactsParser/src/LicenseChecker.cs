@@ -13,6 +13,7 @@ namespace OutlookContactsParser
 {
 	public partial class LicenseChecker
 	{
+		ThisAddIn _parent;
 		string _serverAddress;
 		string hardwareId;
 

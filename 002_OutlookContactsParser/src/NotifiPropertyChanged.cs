@@ -34,7 +34,7 @@ namespace OutlookContactsParser
         public CommandClass Buy { get; set; }
         public CommandClass ShowHelp { get; set; }
         public DispatchedObservableCollection<ContactDataAMOCRMBase> Contacts { get; set; }
-        public DispatchingObservableCollection<Notification> Notifications { get; set; }
+        public DispatchedObservableCollection<Notification> Notifications { get; set; }
         public static IgnoreContactCommand IgnoreContactCommand;
         public static OpenCompanyPage OpenCompanyPageCommand;
         public static OpenUserPage OpenUserPageCommand;
@@ -45,6 +45,62 @@ namespace OutlookContactsParser
         private readonly Notification LICENSE_EXPIRES_IN_5_DAYS;
         private readonly LicenseModel LICENSE_ERROR_KEY_REJECTED;
         private readonly LicenseModel LICENSE_ERROR_LIMIT_EXCEEDED;
+
+        private ThisAddIn _main;
+
+        public AccordeonModel(ThisAddIn main)
+        {
+            _main = main;
+
+            OpenSettings = new CommandClass(OpenSettingsForm);
+            Buy = new CommandClass(OpenBuySite);
+            ShowHelp = new CommandClass(OpenHelpSite);
+            // Expanding a known contact asks the cache to load its details, deals and tasks again.
+            Expanded = new CommandClass((param) =>
+            {
+                ContactDataAMOCRMEx contact = param as ContactDataAMOCRMEx;
+                if (contact != null)
+                    _main.clients_cache.MakeSecondaryRequest(contact.id);
+            });
+
+            Contacts = new DispatchedObservableCollection<ContactDataAMOCRMBase>();
+            Notifications = new DispatchedObservableCollection<Notification>();
+
+            LICENSE_EXPIRES_IN_5_DAYS = new Notification(LicenseExpireSoonMessage, 0, "Продлить", OpenLicenseSite);
+            LICENSE_ERROR_KEY_REJECTED = new LicenseModel()
+            {
+                Title = "Лицензионный ключ не принят",
+                DescriptionFormat = "Ключ не задан, неверен или срок его действия истек.{0}",
+                DescriptionData = "",
+                Action = "Купить ключ",
+                DoAction = new CommandClass(OpenLicenseBuySite)
+            };
+            LICENSE_ERROR_LIMIT_EXCEEDED = new LicenseModel()
+            {
+                Title = "Превышено число пользователей",
+                DescriptionFormat = "Ключом одновременно могут пользоваться не более {0}.",
+                DescriptionData = "",
+                Action = "Увеличить лимит",
+                DoAction = new CommandClass(OpenLicenseIncreaseSite)
+            };
+
+            IgnoreContactCommand = new IgnoreContactCommand() { Contacts = Contacts };
+            OpenCompanyPageCommand = new OpenCompanyPage();
+            OpenUserPageCommand = new OpenUserPage();
+
+            Contacts.CollectionChanged += Events_NotificationAdded;
+            Notifications.CollectionChanged += Events_NotificationAdded;
+            Properties.Settings.Default.PropertyChanged += Settings_PropertyChanged;
+            _main.ConnectionStateResultArrived += ConnectionState_ResultArrived;
+            _main.LicenseStateResultArrived += LicenseState_ResultArrived;
+            _main.UpdateStateResultArrived += UpdateState_ResultArrived;
+            _main.AutheticationExpired += AutheticationExpired;
+
+            UpdateConnectionState();
+            UpdateLicenseState();
+            if (_main.UpdateState == UpdateChecker.UpdateState.NotUpdated)
+                ToggleUpdateNotification();
+        }
 
         public AccordeonState State
         {
@@ -271,7 +327,7 @@ namespace OutlookContactsParser
         {
             var model = new SettingsModel();
 
-            var view = new Settings() { DataContext = model };
+            var view = new SettingsWindow() { DataContext = model };
 
             // Lets the model close its own dialog without referencing the view type.
             model.Close = () => { view.Close(); };

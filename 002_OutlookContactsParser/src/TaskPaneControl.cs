@@ -13,6 +13,7 @@ namespace OutlookContactsParser
 {
     public partial class TaskPaneControl : UserControl
     {
+        private ThisAddIn mainAddin;
         private Inspector myInspector;
         private Explorer myExplorer;
         private MailParser mailParser;
@@ -94,6 +95,17 @@ namespace OutlookContactsParser
                 return;
             Clear();
             LoadFromMail(mailItem);
+        }
+
+        /// <summary>
+        /// Called when the explorer's selection changes: the pane follows that explorer, and the
+        /// timer loads the selected mail once it is downloaded.
+        /// </summary>
+        public void SelectionChanged(Explorer explorer)
+        {
+            myExplorer = explorer;
+            mainAddin.taskPaneControl = this;
+            ReCheckTimer.Enabled = true;
         }
 
         private void accordion1_Add(object sender, System.Windows.RoutedEventArgs e)

@@ -24,6 +24,7 @@ namespace OutlookContactsParser
         static readonly string DownloadPath = "http://updates.example/version.xml";
         static readonly uint DayUpdateInterval = 3;
         
+        ThisAddIn _parent;
         DateTime _lastCheckTime;
 
         string _availableVersionName;

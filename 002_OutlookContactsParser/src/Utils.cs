@@ -77,7 +77,7 @@ namespace OutlookContactsParser
         /// to 4, and index 2 otherwise. 11 to 20 always take index 2. For example, 21 takes
         /// units[0] and 23 takes units[1]. Negative numbers fall through to index 1.
         /// </summary>
-        public static string OrdinalFormat(int number, string[] units)
+        public static string OrdinalFormat(int number, params string[] units)
         {
             if (10 < number && number < 21)
                 return number + " " + units[2];
