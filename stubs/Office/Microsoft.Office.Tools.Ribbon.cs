@@ -8,11 +8,8 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public class RibbonCollectionBase
     {
-        private readonly RibbonFactory factory;
-
         protected RibbonCollectionBase(RibbonFactory factory)
         {
-            this.factory = factory;
         }
     }
 }
