@@ -40,16 +40,18 @@ namespace Bitrix24.Tests
         }
 
         /// <summary>
-        /// The example host starts the edition, which is refused its licence and finds the update,
+        /// The example host starts an edition, which is refused its licence and finds the update,
         /// and shuts it down: the host's process then ends, so no thread of the add-in is left.
         /// </summary>
-        [Fact]
-        public void HostStartsAndStopsTheEdition()
+        [Theory]
+        [InlineData("002")]
+        [InlineData("001")]
+        public void HostStartsAndStopsTheEdition(string edition)
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
             var start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\"",
                 Path.Combine(root, "stubs", "OutlookHost", "bin", "Debug", "net48", "OutlookHost.exe"),
-                Path.Combine(root, "002_OutlookContactsParser", "bin", "Debug", "net48", "OutlookContactsParser.dll"),
+                Path.Combine(root, edition + "_OutlookContactsParser", "bin", "Debug", "net48", "OutlookContactsParser.dll"),
                 Path.Combine(root, "stubs", "OutlookHost", "mailbox.json")))
             {
                 UseShellExecute = false,
