@@ -135,22 +135,29 @@ namespace OutlookContactsParser
         }
     }
 
-    public class JobsBodyCandidate : BodyItemWithOwner
+    /// <summary>
+    /// A candidate that stands in one span of the text.
+    /// </summary>
+    public class SpanBodyItem : BodyItemWithOwner
     {
-        public string job;
         public int begin;
         public int end;
+
+        protected override IEnumerable<Tuple<int, int>> Spans
+        {
+            get { return new[] { new Tuple<int, int>(begin, end) }; }
+        }
+    }
+
+    public class JobsBodyCandidate : SpanBodyItem
+    {
+        public string job;
 
         public JobsBodyCandidate(int begin, string job)
         {
             this.job = job;
             this.begin = begin;
             end = begin + job.Length;
-        }
-
-        protected override IEnumerable<Tuple<int, int>> Spans
-        {
-            get { return new[] { new Tuple<int, int>(begin, end) }; }
         }
 
         /// <summary>
@@ -188,22 +195,15 @@ namespace OutlookContactsParser
         }
     }
 
-    public class OrganizationBodyCandidate : BodyItemWithOwner
+    public class OrganizationBodyCandidate : SpanBodyItem
     {
         public string value;
-        public int begin;
-        public int end;
 
         public OrganizationBodyCandidate(int begin, string value)
         {
             this.value = value.Trim();
             this.begin = begin;
             end = begin + value.Length;
-        }
-
-        protected override IEnumerable<Tuple<int, int>> Spans
-        {
-            get { return new[] { new Tuple<int, int>(begin, end) }; }
         }
 
         public override string ToString()
