@@ -18,6 +18,9 @@ setup)
         openssl pkcs12 -export -in .cert/standin.crt -inkey .cert/standin.key -out .cert/standin.pfx \
             -passout pass:standin || exit 1
     fi
+    # Mono's store keeps one certificate per subject: an older one made for the same names would
+    # stay in place of this one.
+    rm -f "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -noout -subject_hash -in .cert/standin.crt).0"
     cert-sync --user .cert/standin.crt >/dev/null || exit 1
     ;;
 start)
