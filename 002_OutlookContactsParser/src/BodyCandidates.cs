@@ -26,7 +26,7 @@ namespace OutlookContactsParser
         /// <summary>
         /// The distance in characters between two spans: 0 when they touch or overlap.
         /// </summary>
-        private static int Distance(int begin1, int end1, int begin2, int end2)
+        public static int Distance(int begin1, int end1, int begin2, int end2)
         {
             if (end1 <= begin2)
                 return begin2 - end1;
@@ -64,8 +64,9 @@ namespace OutlookContactsParser
     }
 
     /// <summary>
-    /// A candidate that belongs to the person whose name stands nearest to it. owner is that
-    /// name's index in the name list, or -1 while no name with a position is known.
+    /// A candidate that belongs to the person whose name stands nearest before it, as details
+    /// follow a name in a signature, or else nearest after it. owner is that name's index in the
+    /// name list, or -1 while no name with a position is known.
     /// </summary>
     public class BodyItemWithOwner
     {
@@ -84,15 +85,21 @@ namespace OutlookContactsParser
         public void FindOwner(NameBodyCandidatesList names)
         {
             int nearest = int.MaxValue;
+            bool nearestBefore = false;
             foreach (NameBodyCandidate name in names.inner)
             {
-                foreach (Tuple<int, int> position in Spans)
+                foreach (Tuple<int, int> namePosition in name.positions)
                 {
-                    int distance = name.positions.FindNearest(position, int.MaxValue);
-                    if (distance < nearest)
+                    foreach (Tuple<int, int> position in Spans)
                     {
-                        nearest = distance;
-                        owner = name.index;
+                        bool before = namePosition.Item1 <= position.Item1;
+                        int distance = LocationList.Distance(namePosition.Item1, namePosition.Item2, position.Item1, position.Item2);
+                        if ((before && !nearestBefore) || (before == nearestBefore && distance < nearest))
+                        {
+                            nearest = distance;
+                            nearestBefore = before;
+                            owner = name.index;
+                        }
                     }
                 }
             }

@@ -44,6 +44,32 @@ namespace Bitrix24.Tests
         }
 
         [Fact]
+        public void AnotherPersonInTheBodyKeepsTheirOwnDetails()
+        {
+            string body =
+                "Добрый день!\n" +
+                "По оплате обращайтесь к нашему бухгалтеру:\n" +
+                "Анна Иванова, тел. 8 (495) 765-43-21, anna.ivanova@romashka.example\n" +
+                "\n" +
+                "С уважением,\n" +
+                "Сергей Смирнов\n" +
+                "тел. +7 (383) 228-99-73\n" +
+                Sender + "\n";
+            var parser = new MailParser();
+            parser.ParseMail(body, Sender, "Сергей Смирнов", "Оплата");
+
+            ContactDataAMOCRMNew anna = parser.GetDataByEmail("anna.ivanova@romashka.example");
+            ContactDataAMOCRMNew sender = parser.GetDataByEmail(Sender);
+
+            // The sender's name outscores hers, so her name is offered but not guessed.
+            Assert.Equal("", anna.Name);
+            Assert.Contains("Анна Иванова", anna.Names);
+            Assert.Equal("8 (495) 765-43-21", anna.Phone);
+            Assert.Equal("Сергей Смирнов", sender.Name);
+            Assert.Equal("+7 (383) 228-99-73", sender.Phone);
+        }
+
+        [Fact]
         public void QuotedBlockOfAReplyIsLeftOut()
         {
             MailParser parser = ParseReply();
