@@ -159,11 +159,16 @@ namespace OutlookContactsParser
     public class JobsBodyCandidate : SpanBodyItem
     {
         public string job;
+        /// <summary>
+        /// Where the profession word that the job was found by starts in the text.
+        /// </summary>
+        public int profession;
 
-        public JobsBodyCandidate(int begin, string job)
+        public JobsBodyCandidate(int begin, string job, int profession)
         {
             this.job = job;
             this.begin = begin;
+            this.profession = profession;
             end = begin + job.Length;
         }
 
@@ -177,13 +182,13 @@ namespace OutlookContactsParser
 
         /// <summary>
         /// A name, phone or e-mail that the job's words ran over is not part of the job: the job
-        /// is cut to the words after it, or before it when it starts inside the job.
+        /// is cut to the side of it that holds the profession word.
         /// </summary>
         public bool JobsCross(Tuple<int, int> position)
         {
             if (!JobsCross(position.Item1, position.Item2))
                 return false;
-            if (position.Item1 <= begin)
+            if (position.Item1 <= profession)
             {
                 job = job.Substring(Math.Min(position.Item2 - begin, job.Length)).TrimStart(' ', '-');
                 begin = end - job.Length;

@@ -300,7 +300,7 @@ namespace OutlookContactsParser
                     leftindx = counterSymbols - addstring.Length;
                     addstring = addstring + Regex.Match(Body.Substring(counterSymbols), @"^\w+([ \-]*\w+)*").Value;
 
-                    jobs.Add(new JobsBodyCandidate(leftindx, addstring));
+                    jobs.Add(new JobsBodyCandidate(leftindx, addstring, counterSymbols));
                 }
             }
 

@@ -70,6 +70,17 @@ namespace Bitrix24.Tests
         }
 
         [Fact]
+        public void JobCutByANameKeepsItsProfession()
+        {
+            string sender = "sm@v.example";
+            var parser = new MailParser();
+            parser.ParseMail("Спасибо.\nС уважением Сергей Смирнов менеджер\nтел 228-99-73\n" + sender, sender, "Сергей Смирнов", "Счёт");
+            parser.AddFromToEntry(sender, "Сергей Смирнов");
+
+            Assert.Equal("менеджер", parser.GetDataByEmail(sender).Job);
+        }
+
+        [Fact]
         public void QuotedBlockOfAReplyIsLeftOut()
         {
             MailParser parser = ParseReply();
