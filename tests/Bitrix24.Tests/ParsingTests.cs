@@ -81,7 +81,7 @@ namespace Bitrix24.Tests
             Assert.Equal("CALL", task.Type);
             Assert.Equal(new DateTime(2030, 12, 20, 10, 0, 0), task.Finish);
             Assert.Equal(2, task.Owner);
-            Assert.Equal("Далее", task.Group);
+            Assert.Equal(Utils.TimeGroupNames.Onwards, task.Group);
         }
 
         [Fact]
