@@ -20,7 +20,8 @@ namespace Bitrix24.Tests
         /// <summary>
         /// A search tagged with a contact's id, as the pane starts it for Иван Петров (id 1) over
         /// the mailbox's top-level mail folders but Deleted Items and Junk E-mail, fills that
-        /// contact's mails and attachments, newest first. The pane itself cannot be loaded under
+        /// contact's mails and attachments, newest first. The reply sent to him is not found: its
+        /// To holds his display name, not his address. The pane itself cannot be loaded under
         /// Mono (it holds the WPF view), so the search is started with the filter it builds.
         /// </summary>
         [Fact]
@@ -32,7 +33,7 @@ namespace Bitrix24.Tests
                 true, "cid=1");
 
             var mails = fixture.AddIn.searchResults[1];
-            Assert.Equal(new[] { "Re: Счёт на оплату по договору № 14/26", "Счёт на оплату по договору № 14/26", "Спецификация к договору № 14/26" },
+            Assert.Equal(new[] { "Счёт на оплату по договору № 14/26", "Спецификация к договору № 14/26" },
                 mails.Select(m => m.Subject).ToArray());
             var attachment = Assert.Single(fixture.AddIn.attachResults[1]);
             Assert.Equal("Спецификация_14-26.pdf", attachment.FileName);

@@ -9,28 +9,15 @@ using Microsoft.Office.Interop.Outlook;
 namespace OutlookStandIn
 {
     /// <summary>
-    /// The base of the object model's collections, which Outlook indexes from 1.
+    /// The base of the object model's collections.
     /// </summary>
     public class ItemList<T> : IEnumerable
     {
-        protected readonly List<T> items;
+        private readonly List<T> items;
 
         internal ItemList(IEnumerable<T> items)
         {
             this.items = new List<T>(items);
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        protected T Get(object index)
-        {
-            int i = Convert.ToInt32(index);
-            if (i < 1 || i > items.Count)
-                throw new ArgumentOutOfRangeException("Index", index, "Array index out of bounds.");
-            return items[i - 1];
         }
 
         public IEnumerator GetEnumerator()
@@ -91,14 +78,6 @@ namespace OutlookStandIn
             get { return new OutlookFolders(SubFolders); }
         }
 
-        /// <summary>
-        /// The folder's items, for the host to pick the mails it selects or opens.
-        /// </summary>
-        public IReadOnlyList<object> Items
-        {
-            get { return ItemList; }
-        }
-
         internal List<OutlookFolder> SubFolders { get; private set; }
         internal List<object> ItemList { get; private set; }
 
@@ -116,22 +95,14 @@ namespace OutlookStandIn
         internal OutlookFolders(IEnumerable<OutlookFolder> folders) : base(folders)
         {
         }
-
-        public MAPIFolder this[object Index]
-        {
-            get { return Get(Index); }
-        }
     }
 
     public class OutlookMailItem : MailItem
     {
-        private readonly OutlookApplication application;
-
-        internal OutlookMailItem(OutlookApplication application, string entryId, string subject, string body,
+        internal OutlookMailItem(string entryId, string subject, string body,
             string senderName, string senderEmailAddress, DateTime receivedTime, OlDownloadState downloadState,
             IEnumerable<Recipient> recipients, IEnumerable<Attachment> attachments)
         {
-            this.application = application;
             EntryID = entryId;
             Subject = subject;
             Body = body;
@@ -163,15 +134,17 @@ namespace OutlookStandIn
             get { return DisplayRecipients(2); }
         }
 
+        /// <summary>
+        /// This host shows no windows.
+        /// </summary>
         public void Display(object Modal = null)
         {
-            application.OpenInspector(this);
         }
 
         private string DisplayRecipients(int type)
         {
             return string.Join("; ", Recipients.Cast<Recipient>().Where(r => r.Type == type)
-                .Select(r => string.IsNullOrEmpty(r.Name) ? r.Address : r.Name + " <" + r.Address + ">"));
+                .Select(r => string.IsNullOrEmpty(r.Name) ? r.Address : r.Name));
         }
     }
 
@@ -194,11 +167,6 @@ namespace OutlookStandIn
         internal OutlookRecipients(IEnumerable<Recipient> recipients) : base(recipients)
         {
         }
-
-        public Recipient this[object Index]
-        {
-            get { return Get(Index); }
-        }
     }
 
     public class OutlookAttachment : Attachment
@@ -217,11 +185,6 @@ namespace OutlookStandIn
     {
         internal OutlookAttachments(IEnumerable<Attachment> attachments) : base(attachments)
         {
-        }
-
-        public Attachment this[object Index]
-        {
-            get { return Get(Index); }
         }
     }
 }
