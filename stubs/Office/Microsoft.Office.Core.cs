@@ -1,12 +1,4 @@
-// Stand-in for the Office shared library (Microsoft.Office.Core): the task pane dock positions.
+// Stand-in for the Office shared library (Microsoft.Office.Core): the add-in names the namespace only.
 namespace Microsoft.Office.Core
 {
-    public enum MsoCTPDockPosition
-    {
-        msoCTPDockPositionLeft = 0,
-        msoCTPDockPositionTop = 1,
-        msoCTPDockPositionRight = 2,
-        msoCTPDockPositionBottom = 3,
-        msoCTPDockPositionFloating = 4,
-    }
 }

@@ -28,7 +28,6 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Store
     {
         MAPIFolder GetRootFolder();
-        string DisplayName { get; }
     }
 
     public interface Folder : MAPIFolder
@@ -37,8 +36,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Folders : IEnumerable
     {
-        int Count { get; }
-        MAPIFolder this[object Index] { get; }
     }
 
     public interface ExplorerEvents_Event
@@ -66,15 +63,11 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Explorers : IEnumerable
     {
-        int Count { get; }
-
         event ExplorersEvents_NewExplorerEventHandler NewExplorer;
     }
 
     public interface Inspectors : IEnumerable
     {
-        int Count { get; }
-
         event InspectorsEvents_NewInspectorEventHandler NewInspector;
     }
 
@@ -102,8 +95,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Recipients : IEnumerable
     {
-        int Count { get; }
-        Recipient this[object Index] { get; }
     }
 
     /// <summary>
@@ -118,8 +109,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Attachments : IEnumerable
     {
-        int Count { get; }
-        Attachment this[object Index] { get; }
     }
 
     public interface Search
@@ -130,8 +119,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface Results : IEnumerable
     {
-        int Count { get; }
-        object this[object Index] { get; }
     }
 
     public interface ContactItem
@@ -141,19 +128,14 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlItemType
     {
         olMailItem = 0,
-        olAppointmentItem = 1,
         olContactItem = 2,
-        olTaskItem = 3,
-        olNoteItem = 5,
     }
 
     public enum OlDefaultFolders
     {
         olFolderDeletedItems = 3,
-        olFolderOutbox = 4,
         olFolderSentMail = 5,
         olFolderInbox = 6,
-        olFolderDrafts = 16,
         olFolderJunk = 23,
     }
 }

@@ -19,16 +19,8 @@ namespace Microsoft.Office.Tools.Outlook
 
     public class FormRegionCollectionBase
     {
-        private readonly IList<IFormRegion> list;
-
         protected FormRegionCollectionBase(IList<IFormRegion> list)
         {
-            this.list = list;
-        }
-
-        public int Count
-        {
-            get { return list.Count; }
         }
     }
 
@@ -52,16 +44,6 @@ namespace Microsoft.Office.Tools.Outlook
         {
         }
 
-        protected virtual void OnStartup()
-        {
-            Startup?.Invoke(this, EventArgs.Empty);
-        }
-
-        protected virtual void OnShutdown()
-        {
-            Shutdown?.Invoke(this, EventArgs.Empty);
-        }
-
         /// <summary>
         /// The host item (the Outlook Application for the cookie "Application") comes from the
         /// host's service provider.
@@ -78,7 +60,7 @@ namespace Microsoft.Office.Tools.Outlook
         {
             Initialize();
             FinishInitialization();
-            OnStartup();
+            Startup?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -86,7 +68,7 @@ namespace Microsoft.Office.Tools.Outlook
         /// </summary>
         public void HostShutdown()
         {
-            OnShutdown();
+            Shutdown?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -1,10 +1,8 @@
 // Stand-in for the VSTO runtime's task panes (Microsoft.Office.Tools): a pane holds a user control
 // for one explorer or inspector window; the host here shows none of them.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Tools
 {
@@ -12,20 +10,14 @@ namespace Microsoft.Office.Tools
     {
         private bool visible;
 
-        internal CustomTaskPane(UserControl control, string title, object window)
+        internal CustomTaskPane(UserControl control)
         {
             Control = control;
-            Title = title;
-            Window = window;
-            DockPosition = MsoCTPDockPosition.msoCTPDockPositionRight;
         }
 
         public event EventHandler VisibleChanged;
 
         public UserControl Control { get; private set; }
-        public string Title { get; private set; }
-        public object Window { get; private set; }
-        public MsoCTPDockPosition DockPosition { get; set; }
 
         public bool Visible
         {
@@ -40,7 +32,7 @@ namespace Microsoft.Office.Tools
         }
     }
 
-    public class CustomTaskPaneCollection : IEnumerable<CustomTaskPane>
+    public class CustomTaskPaneCollection
     {
         private readonly List<CustomTaskPane> panes = new List<CustomTaskPane>();
 
@@ -48,14 +40,9 @@ namespace Microsoft.Office.Tools
         {
         }
 
-        public int Count
-        {
-            get { return panes.Count; }
-        }
-
         public CustomTaskPane Add(UserControl control, string title, object window)
         {
-            CustomTaskPane pane = new CustomTaskPane(control, title, window);
+            CustomTaskPane pane = new CustomTaskPane(control);
             panes.Add(pane);
             return pane;
         }
@@ -66,16 +53,6 @@ namespace Microsoft.Office.Tools
         public bool Remove(CustomTaskPane customTaskPane)
         {
             return panes.Remove(customTaskPane);
-        }
-
-        public IEnumerator<CustomTaskPane> GetEnumerator()
-        {
-            return panes.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 }

@@ -32,11 +32,6 @@ namespace System.Management
             this.objects = objects;
         }
 
-        public int Count
-        {
-            get { return objects.Count; }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return objects.GetEnumerator();

@@ -28,11 +28,6 @@ namespace OutlookStandIn
         internal OutlookResults(IEnumerable<object> items) : base(items)
         {
         }
-
-        public object this[object Index]
-        {
-            get { return Get(Index); }
-        }
     }
 
     internal class DaslFilter

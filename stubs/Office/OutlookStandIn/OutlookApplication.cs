@@ -1,5 +1,5 @@
 // Stand-in for the Outlook application and its MAPI namespace: one store read from a mailbox file
-// (JSON), with its explorers, inspectors and AdvancedSearch.
+// (JSON), with its AdvancedSearch.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,7 +22,7 @@ namespace OutlookStandIn
 
         private OutlookApplication(JObject mailbox)
         {
-            session = new OutlookNameSpace(this, mailbox);
+            session = new OutlookNameSpace(mailbox);
         }
 
         public static OutlookApplication Load(string path)
@@ -62,35 +62,11 @@ namespace OutlookStandIn
         }
 
         /// <summary>
-        /// The last opened explorer that is still open, or null.
+        /// No explorer is open in this host.
         /// </summary>
         public Explorer ActiveExplorer()
         {
-            return explorers.Last;
-        }
-
-        public Explorer OpenExplorer(MAPIFolder folder)
-        {
-            OutlookExplorer explorer = new OutlookExplorer(this, folder);
-            explorers.Add(explorer);
-            return explorer;
-        }
-
-        public Inspector OpenInspector(object item)
-        {
-            OutlookInspector inspector = new OutlookInspector(this, item);
-            inspectors.Add(inspector);
-            return inspector;
-        }
-
-        internal void Closed(OutlookExplorer explorer)
-        {
-            explorers.Remove(explorer);
-        }
-
-        internal void Closed(OutlookInspector inspector)
-        {
-            inspectors.Remove(inspector);
+            return null;
         }
 
         /// <summary>
@@ -126,11 +102,11 @@ namespace OutlookStandIn
         private readonly Dictionary<OlDefaultFolders, OutlookFolder> defaultFolders = new Dictionary<OlDefaultFolders, OutlookFolder>();
         private readonly Dictionary<string, object> itemsById = new Dictionary<string, object>();
 
-        internal OutlookNameSpace(OutlookApplication application, JObject mailbox)
+        internal OutlookNameSpace(JObject mailbox)
         {
             store = new OutlookStore((string)mailbox["store"] ?? "Mailbox");
             store.RootFolder = new OutlookFolder(store, null, store.DisplayName, OlItemType.olMailItem);
-            ReadFolders(application, store.RootFolder, mailbox["folders"]);
+            ReadFolders(store.RootFolder, mailbox["folders"]);
         }
 
         public Store DefaultStore
@@ -162,7 +138,7 @@ namespace OutlookStandIn
             return store.RootFolder.AllFolders().FirstOrDefault(f => string.Equals(f.FolderPath, path, StringComparison.OrdinalIgnoreCase));
         }
 
-        private void ReadFolders(OutlookApplication application, OutlookFolder parent, JToken folders)
+        private void ReadFolders(OutlookFolder parent, JToken folders)
         {
             if (folders == null)
                 return;
@@ -180,16 +156,16 @@ namespace OutlookStandIn
                 if (jFolder["items"] != null)
                     foreach (JObject jItem in jFolder["items"])
                     {
-                        OutlookMailItem item = ReadMailItem(application, jItem, folder.FolderPath + "#" + folder.ItemList.Count);
+                        OutlookMailItem item = ReadMailItem(jItem, folder.FolderPath + "#" + folder.ItemList.Count);
                         itemsById.Add(item.EntryID, item);
                         folder.ItemList.Add(item);
                     }
 
-                ReadFolders(application, folder, jFolder["folders"]);
+                ReadFolders(folder, jFolder["folders"]);
             }
         }
 
-        private static OutlookMailItem ReadMailItem(OutlookApplication application, JObject jItem, string place)
+        private static OutlookMailItem ReadMailItem(JObject jItem, string place)
         {
             // An absent entry ID is made from the item's place in the mailbox, so it stays the
             // same from one load to the next.
@@ -218,7 +194,7 @@ namespace OutlookStandIn
                 attachments.Add(new OutlookAttachment((string)jAttachment["fileName"],
                     (string)jAttachment["displayName"] ?? (string)jAttachment["fileName"]));
 
-            return new OutlookMailItem(application, entryId, (string)jItem["subject"], (string)jItem["body"],
+            return new OutlookMailItem(entryId, (string)jItem["subject"], (string)jItem["body"],
                 (string)jItem["senderName"], (string)jItem["senderEmailAddress"], receivedTime, downloadState,
                 recipients, attachments);
         }
