@@ -49,9 +49,15 @@ namespace OutlookContactsParser
         {
             Open = new CommandClass((parameter) =>
             {
-                MailItem mail = main.Application.GetNamespace("MAPI").GetItemFromID(MailID) as MailItem;
-                if (mail != null)
-                    mail.Display(false);
+                try
+                {
+                    MailItem mail = main.Application.GetNamespace("MAPI").GetItemFromID(MailID) as MailItem;
+                    if (mail != null)
+                        mail.Display(false);
+                }
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                }
             });
         }
     }

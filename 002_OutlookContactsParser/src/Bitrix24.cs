@@ -454,8 +454,9 @@ namespace OutlookContactsParser
                     // address, so its EMAIL filter is replaced each time.
                     if ((email != null) && (email.Length != 0))
                     {
-                        // "start" is not reset between addresses. After one address has paged, the
-                        // next address's first request begins at the old offset.
+                        // "start" is reset, so each address's first request begins at the first
+                        // page.
+                        dict.Remove("start");
                         dict.Remove("filter[EMAIL]");
                         dict.Add("filter[EMAIL]", email);                       
 

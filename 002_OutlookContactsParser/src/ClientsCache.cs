@@ -33,14 +33,14 @@ namespace OutlookContactsParser
         private bool need_stop = false;
         private AutoResetEvent wait_event = new AutoResetEvent(false); 
         
-        private Dictionary<string, List<int>> EmailToId = new Dictionary<string, List<int>>();
+        private Dictionary<string, List<int>> EmailToId = new Dictionary<string, List<int>>(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// Entries are shared objects: refreshed data is copied into the existing instance so that
         /// anything already holding it sees the update.
         /// </summary>
         private Dictionary<int, ContactDataAMOCRMEx> IdToClients = new Dictionary<int, ContactDataAMOCRMEx>();
         private Dictionary<int, DateTime> IdToDate = new Dictionary<int, DateTime>();
-        private Dictionary<string, DateTime> EmailToDate = new Dictionary<string, DateTime>();
+        private Dictionary<string, DateTime> EmailToDate = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The fast and slow queues and IdToDate are all guarded by the lock on IdToDate.
@@ -87,6 +87,8 @@ namespace OutlookContactsParser
                 }
                 else
                 {
+                    // A deals signal that came after an earlier timeout must not end this wait.
+                    this.wait_event.Reset();
                     this.main.bitrix24_client.GetDetailedClientById(IdToRequestDetails, (detailedData) => 
                     {
                         lock (IdToDate)
@@ -190,12 +192,15 @@ namespace OutlookContactsParser
                         lock(EmailToId)
                         {
                             var now2 = DateTime.UtcNow;
-                            // E-mails that matched no contact still get an empty list and a
-                            // timestamp, so a miss is cached for five minutes too.
+                            // Every fetched e-mail starts again from an empty list, so ids the CRM
+                            // no longer returns for it are dropped, and one that matched no
+                            // contact gets a timestamp, so a miss is cached for five minutes too.
                             foreach (var email in EmailsToGet)
                             {
                                 if (!EmailToId.ContainsKey(email))
                                     EmailToId.Add(email, new List<int>());
+                                else
+                                    EmailToId[email].Clear();
 
                                 EmailToDate[email] = now2;
                             }

@@ -110,8 +110,9 @@ namespace OutlookContactsParser
 			}
 			if (!Bitrix24.IsNullOrEmpty(contact["LAST_NAME"]))
 			{
-                // LAST_NAME is appended after a space, so NAME "A" and LAST_NAME "B" give "A B".
-                this.Name += " " + (string)contact["LAST_NAME"];
+                // LAST_NAME is appended after a space, so NAME "A" and LAST_NAME "B" give "A B";
+                // without NAME the name is "B" alone.
+                this.Name = (this.Name + " " + (string)contact["LAST_NAME"]).Trim();
 
             }
 

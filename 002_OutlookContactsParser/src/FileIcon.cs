@@ -26,6 +26,9 @@ namespace OutlookContactsParser
             int nIcons
             );
 
+        [DllImport("User32")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>
         /// Converts a GDI icon to a WPF image by saving it to a memory stream; the stream is
         /// rewound before use, since BitmapImage reads from the current position.
@@ -78,6 +81,8 @@ namespace OutlookContactsParser
                 return null;
 
             RegistryKey extension_info = extKey.OpenSubKey(Value.ToString());
+            if (extension_info == null)
+                return null;
             RegistryKey DefaultIcon = extension_info.OpenSubKey("DefaultIcon");
 
             if (DefaultIcon == null)
@@ -89,7 +94,7 @@ namespace OutlookContactsParser
 
             // DefaultIcon is "path,index" for a static icon; the value "%1" in quotes means the
             // icon is per file and comes from a shell icon handler instead.
-            string DefaultIconInfo = DefaultIcon.GetValue("").ToString();
+            string DefaultIconInfo = (DefaultIcon.GetValue("") ?? "").ToString();
             if (DefaultIconInfo != "\"%1\"")
             {
                 file_info_splitted = DefaultIconInfo.Split(',');
@@ -106,6 +111,9 @@ namespace OutlookContactsParser
                 ExtractIconEx(file_info_splitted[0].Trim('"'),//get file path
                     Convert.ToInt16(file_info_splitted[1]),//get icon index
                     phiconLarge, phiconSmall, 1);
+                // The small icon is not used, so its handle is destroyed here.
+                if (phiconSmall[0] != IntPtr.Zero)
+                    DestroyIcon(phiconSmall[0]);
 
                 if (phiconLarge[0] == IntPtr.Zero)
                     return null;
@@ -125,7 +133,7 @@ namespace OutlookContactsParser
 
                 // The IconHandler default value must be a CLSID in GUID form; the Guid constructor
                 // throws on any other text.
-                string GUID = DefaultIcon.GetValue("").ToString();
+                string GUID = (DefaultIcon.GetValue("") ?? "").ToString();
                 if (GUID == "")
                     return null;
                 Guid ClsID = new Guid(GUID);

@@ -261,7 +261,7 @@ namespace OutlookContactsParser
 
             }
             //extract last name + initials case
-            foreach (Match nameExtractMatch in Regex.Matches(Body, "([A-Я][а-я])+ +([А-Я])\\. *([А-Я])\\."))
+            foreach (Match nameExtractMatch in Regex.Matches(Body, "([A-Я][а-я]+) +([А-Я])\\. *([А-Я])\\."))
             {
                 names.Add(nameExtractMatch.Groups[2].Value, nameExtractMatch.Groups[1].Value, nameExtractMatch.Groups[3].Value, nameExtractMatch.Index);
             }
@@ -411,7 +411,7 @@ namespace OutlookContactsParser
             LocationList phonemarkers = new LocationList();
             // These are Russian phone label words, such as tel, mobile, work and home. Single
             // letters must stand alone.
-            foreach (Match match in Regex.Matches(Body,"тел|телефон|моб|мобильный|раб|дом|\\bт\\b|\\bм\\b",RegexOptions.IgnoreCase))
+            foreach (Match match in Regex.Matches(Body,"телефон|тел|мобильный|моб|раб|дом|\\bт\\b|\\bм\\b",RegexOptions.IgnoreCase))
             {
                 phonemarkers.Add(match.Index, match.Index + match.Length);                
             }
@@ -542,7 +542,7 @@ namespace OutlookContactsParser
                 {
                     EmailBodyCandidate emailbody = new EmailBodyCandidate(senderMail);
                     emailbody.score = 200;
-                    emails.Add(senderMail, emailbody);           
+                    emails.Add(senderMail.ToLower(), emailbody);           
                 }
                 else
                 {
@@ -645,7 +645,7 @@ namespace OutlookContactsParser
 
         public void AddFromToEntry(string address, string description)
         {
-            // Keys are lower-cased here. Lookups in GetDataByEmail use the email as passed in.
+            // Keys are lower-cased here, as GetDataByEmail looks them up.
             address = address.ToLower();
             if (!FromToEntry.ContainsKey(address)){
                 FromToEntry.Add(address, description);
@@ -658,6 +658,8 @@ namespace OutlookContactsParser
             ContactDataAMOCRMNew contact = new ContactDataAMOCRMNew();
             
             contact.Email = email;
+            // The dictionaries below hold lower-cased addresses.
+            email = email.ToLower();
 
             // Body data is used only when the email is a key in the emails dictionary, which holds
             // lower-cased addresses found in the text.

@@ -30,11 +30,17 @@ namespace OutlookContactsParser
             Open = new CommandClass((parameter) =>
             {
                 
-                // GetItemFromID throws if the item no longer exists; non-mail items are ignored by
-                // the cast.
-                MailItem mail = main.Application.GetNamespace("MAPI").GetItemFromID(ItemId) as MailItem;
-                if (mail != null)
-                    mail.Display(false);
+                // GetItemFromID throws if the item was deleted or moved since the list was built,
+                // and then nothing is opened; non-mail items are ignored by the cast.
+                try
+                {
+                    MailItem mail = main.Application.GetNamespace("MAPI").GetItemFromID(ItemId) as MailItem;
+                    if (mail != null)
+                        mail.Display(false);
+                }
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                }
             });
         }
 

@@ -750,7 +750,7 @@ namespace OutlookContactsParser
             Names.Add("Алевтин");
             Names.Add("Александр");
             Names.Add("Алешан");
-            Names.Add("Алён");
+            Names.Add("Ален");
             Names.Add("Алико");
             Names.Add("Алин");
             Names.Add("Алис");

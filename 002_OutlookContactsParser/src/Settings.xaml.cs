@@ -62,6 +62,7 @@ namespace OutlookContactsParser
                 Graphics graphics = Graphics.FromHwnd(hwnd);
                 float dpiX = graphics.DpiX;
                 float dpiY = graphics.DpiY;
+                graphics.Dispose();
                 //create a margin to account for scalar dpi
                 NonClientRegionAPI.MARGINS margins = new NonClientRegionAPI.MARGINS();
                 // Margins are 5 device-independent pixels scaled by DPI; at 144 DPI that is 5 *
@@ -77,7 +78,7 @@ namespace OutlookContactsParser
             {
                 // Reached only when DwmApi.dll cannot be loaded, so the window is given a plain
                 // white background instead of glass.
-                Application.Current.MainWindow.Background = System.Windows.Media.Brushes.White;
+                this.Background = System.Windows.Media.Brushes.White;
             }
         }
     }

@@ -51,14 +51,14 @@ namespace OutlookContactsParser
                     // The sender is expected to be the portal TextBox itself, so the command
                     // parameter in the view must pass that control.
                     var portal = (((TextBox)bitrixPortalBox).Text ?? "").ToString();
-                    // The emptiness check runs before Trim, so a portal of only spaces passes and
-                    // is sent as an empty string.
+                    // Trimmed before the emptiness check, so a portal of only spaces counts as
+                    // missing.
+                    portal = portal.Trim();
                     if (portal.Length == 0)
                     {
                         ConnectionResult = new AuthenticationResult(AuthenticationResult.ResultState.NoPortalName);
                         return;
                     }
-                    portal = portal.Trim();
                     ThisAddIn.Instance.bitrix24_client.Authenticator.requestCode(portal);
                 }
             );
@@ -99,16 +99,16 @@ namespace OutlookContactsParser
             CheckConnection = new CommandClass(
                 bitrixUserCodeBox =>
                 {
-                    // The sender is expected to be the code TextBox; an empty code or portal
-                    // reports NoData without calling the authenticator.
+                    // The sender is expected to be the code TextBox; an empty or blank code or
+                    // portal reports NoData without calling the authenticator.
                     var code = (((TextBox)bitrixUserCodeBox).Text ?? "").ToString();
+                    code = code.Trim();
+                    BitrixPortal = BitrixPortal.Trim();
                     if (BitrixPortal.Length == 0 || code.Length == 0)
                     {
                         ConnectionResult = new AuthenticationResult(AuthenticationResult.ResultState.NoData);
                         return;
                     }
-                    code = code.Trim();
-                    BitrixPortal = BitrixPortal.Trim();
                     // A code equal to the saved one has already been exchanged, so only a refresh
                     // is done; a new code is exchanged for a fresh token.
                     if (code != Settings.Default.RequestCode)
@@ -129,14 +129,14 @@ namespace OutlookContactsParser
                 bitrixUserCodeBox =>
                 {
                     var code = (((TextBox)bitrixUserCodeBox).Text ?? "").ToString();
+                    code = code.Trim();
+                    BitrixPortal = BitrixPortal.Trim();
                     if (BitrixPortal.Length == 0 || code.Length == 0)
                     {
                         ConnectionResult = new AuthenticationResult(AuthenticationResult.ResultState.NoData);
                     }
                     else
                     {
-                        code = code.Trim();
-                        BitrixPortal = BitrixPortal.Trim();
                         if (code != Settings.Default.RequestCode)
                         {
                             ThisAddIn.Instance.bitrix24_client.Authenticator.requestAccessToken(BitrixPortal, code);
@@ -156,8 +156,7 @@ namespace OutlookContactsParser
 
                     settings.IsPluginEnabled = IsPluginEnabled;
                     settings.BitrixPortal = BitrixPortal;
-                    // The stored code is the trimmed text only when the fields were filled;
-                    // otherwise the untrimmed text is saved.
+                    // The stored code is the trimmed text.
                     settings.RequestCode = code;
                     settings.LicenseKey = LicenseKey;
 

@@ -164,7 +164,8 @@ namespace OutlookContactsParser
         /// <summary>
         /// Counts the visible contacts, skipping ignored new ones. If exactly one is visible it is
         /// expanded by default; if several are, all are collapsed. Known contacts also get their
-        /// mail and attachment result collections, created once per CRM id.
+        /// mail and attachment result collections, created once per CRM id and shared by every
+        /// contact object with that id.
         /// </summary>
         private void PreProcessAMOCRMContacts(DispatchedObservableCollection<ContactDataAMOCRMBase> preprocessed)
         {
@@ -193,10 +194,9 @@ namespace OutlookContactsParser
                         { 
                             mainAddin.searchResults.Add(e_contact.id, new DispatchedObservableCollection<MailReference>());
                             mainAddin.attachResults.Add(e_contact.id, new DispatchedObservableCollection<AttachmentReference>());
-
-                            e_contact.Attachments = mainAddin.attachResults[e_contact.id];
-                            e_contact.Mails = mainAddin.searchResults[e_contact.id];
                         }
+                        e_contact.Attachments = mainAddin.attachResults[e_contact.id];
+                        e_contact.Mails = mainAddin.searchResults[e_contact.id];
                     }
             }
 
@@ -233,11 +233,11 @@ namespace OutlookContactsParser
 
         public void HandleClientsFromCache(ContactDataAMOCRMEx[] contacts, List<string> searchEmails, int request_key)
         {
-            // Rejects replies for requests made before the last Clear.
+            Invoke(new MethodInvoker (() => {
+            // Rejects replies for requests made before the last Clear. The check runs on the UI
+            // thread, as Clear does.
             if (request_key != cache_requests_key)
                 return;
-
-            Invoke(new MethodInvoker (() => {
 
             IEnumerable<string> knownEmails = from contact in contacts 
                                               from email in contact.emails
@@ -279,8 +279,9 @@ namespace OutlookContactsParser
                 // the last one is older than advancedSearchTimeout.
                 if (!mainAddin.searchTimes.ContainsKey(contact.id) || mainAddin.searchTimes[contact.id] + mainAddin.advancedSearchTimeout < DateTime.UtcNow)
                 {
-                    SearchEmailsByAddresses(contact.emails, contact.id);
+                    // A search that fails removes this time again, so the next call retries it.
                     mainAddin.searchTimes[contact.id] = DateTime.UtcNow;
+                    SearchEmailsByAddresses(contact.emails, contact.id);
                 }
             }));
         }
@@ -324,7 +325,7 @@ namespace OutlookContactsParser
                     {
                         if (folderString != "")
                             folderString += ", ";
-                        folderString += "'" + folder.FolderPath + "'";
+                        folderString += "'" + folder.FolderPath.Replace("'", "''") + "'";
                     }
                 }
                 // The tag "cid=<id>" lets the search-complete handler map results back to the
@@ -333,6 +334,7 @@ namespace OutlookContactsParser
             }
             catch (System.Exception)
             {
+                mainAddin.searchTimes.Remove(id);
                 return;
             }
         }

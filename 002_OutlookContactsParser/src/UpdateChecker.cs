@@ -21,7 +21,7 @@ namespace OutlookContactsParser
 
         static readonly string AppName = "Outlook";
         static readonly string CurrentVersion = "1.4.0.0";
-        static readonly string DownloadPath = "http://updates.example/version.xml";
+        static readonly string DownloadPath = "https://updates.example/version.xml";
         static readonly uint DayUpdateInterval = 3;
         
         ThisAddIn _parent;
@@ -109,7 +109,7 @@ namespace OutlookContactsParser
                         if (node.Attributes["Name"] != null &&
                             node.Attributes["Name"].Value == AppName &&
                             node.Attributes["Version"] != null &&
-                            String.Compare(node.Attributes["Version"].Value, CurrentVersion) > 0 &&
+                            new Version(node.Attributes["Version"].Value) > new Version(CurrentVersion) &&
                             node.Attributes["Path"] != null)
                         {
                             this.UpdateLink = node.Attributes["Path"].Value;
@@ -162,7 +162,7 @@ namespace OutlookContactsParser
                     if (node.Attributes["Name"] != null &&
                         node.Attributes["Name"].Value == AppName &&
                         node.Attributes["Version"] != null &&
-                        String.Compare(node.Attributes["Version"].Value, CurrentVersion) > 0 &&
+                        new Version(node.Attributes["Version"].Value) > new Version(CurrentVersion) &&
                         node.Attributes["Path"] != null)
                     {
                         this.UpdateLink = node.Attributes["Path"].Value;

@@ -74,12 +74,13 @@ namespace OutlookContactsParser
         
         /// <summary>
         /// units holds three plural forms: index 0 for numbers ending in 1, index 1 for endings 2
-        /// to 4, and index 2 otherwise. 11 to 20 always take index 2. For example, 21 takes
-        /// units[0] and 23 takes units[1]. Negative numbers fall through to index 1.
+        /// to 4, and index 2 otherwise. Numbers ending in 11 to 20 always take index 2. For example,
+        /// 21 takes units[0], 23 takes units[1] and 112 takes units[2]. Negative numbers fall
+        /// through to index 1.
         /// </summary>
         public static string OrdinalFormat(int number, params string[] units)
         {
-            if (10 < number && number < 21)
+            if (10 < number % 100 && number % 100 < 21)
                 return number + " " + units[2];
             if (number % 10 == 0)
                 return number + " " + units[2];
@@ -98,8 +99,8 @@ namespace OutlookContactsParser
             weekday_number =
                 (int)tense_date.DayOfWeek == 0 ?
                 6 : (int)date1.ToLocalTime().DayOfWeek - 1;
-            int span_days = (date1.ToLocalTime() - date2.ToLocalTime()).Days;
-            // True when date2 is on or before date1, but no earlier than that week's Monday.
+            int span_days = (date1.ToLocalTime().Date - date2.ToLocalTime().Date).Days;
+            // True when date2 is on or before date1's day, but no earlier than that week's Monday.
             return 0 <= span_days && span_days <= weekday_number;
         }
 

@@ -13,14 +13,13 @@ using Microsoft.AspNetCore.WebUtilities;
 
 const string Bitrix = "demo.bitrix24.ru:443";
 const string Amo = "demo.amocrm.ru:443";
-const string Updates = "updates.example:80";
+const string Updates = "updates.example:443";
 
 var builder = WebApplication.CreateBuilder(args);
 var root = builder.Environment.ContentRootPath;
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.WebHost.ConfigureKestrel(kestrel =>
 {
-    kestrel.Listen(IPAddress.Loopback, 80);
     kestrel.Listen(IPAddress.Loopback, 443, listen => listen.UseHttps(Path.Combine(root, ".cert", "standin.pfx"), "standin"));
 });
 var app = builder.Build();

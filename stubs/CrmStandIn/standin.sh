@@ -30,7 +30,7 @@ start)
     nohup dotnet bin/Release/net10.0/CrmStandIn.dll --contentRoot "$PWD" >.standin.log 2>&1 &
     echo $! >.standin.pid
     for _ in $(seq 100); do
-        curl -sf -o /dev/null http://updates.example/version.xml && exit 0
+        curl -sf --cacert .cert/standin.crt -o /dev/null https://updates.example/version.xml && exit 0
         kill -0 "$(cat .standin.pid)" 2>/dev/null || break
         sleep 0.2
     done

@@ -74,6 +74,22 @@ namespace Bitrix24.Tests
             Assert.NotEqual(test, forced.Thread);
         }
 
+        /// <summary>
+        /// The pane asks with lower-cased addresses; the CRM gives the address as it was entered.
+        /// </summary>
+        [Fact]
+        public void AddressEnteredInCapitalsIsAnsweredFromTheCacheToo()
+        {
+            string email = "Mixed." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@Vektor.example";
+            AddUser("Ольга Орлова", email, "", "", "");
+
+            Reply asked = Request(true, email.ToLower());
+            Reply cached = Request(false, email.ToLower());
+
+            Assert.Equal("Ольга Орлова", asked.Contacts.Single().Name);
+            Assert.Same(asked.Contacts.Single(), cached.Contacts.Single());
+        }
+
         [Fact]
         public void WorkerFillsTheContactsDealsAndTasks()
         {
@@ -137,8 +153,8 @@ namespace Bitrix24.Tests
                 checker.CheckUpdate();
 
                 Assert.True(AddInFixture.WaitFor(() => addIn.UpdateState == UpdateChecker.UpdateState.NotUpdated));
-                Assert.Equal("1.5.0.0", checker.VersionAvailable);
-                Assert.Equal("http://updates.example/download/OutlookContactsParser-1.5.0.0.zip", checker.UpdateLink);
+                Assert.Equal("1.10.0.0", checker.VersionAvailable);
+                Assert.Equal("https://updates.example/download/OutlookContactsParser-1.10.0.0.zip", checker.UpdateLink);
                 Assert.False(checker.TimeToUpdate());
             }
             finally

@@ -81,6 +81,35 @@ namespace Bitrix24.Tests
         }
 
         [Fact]
+        public void SurnameWithInitialsIsAName()
+        {
+            var parser = new MailParser();
+            parser.ParseMail("Спасибо.\nСмирнов С. В.\nsm@v.example\n", "sm@v.example", "sm@v.example", "Счёт");
+
+            Assert.Contains("Смирнов", parser.GetDataByEmail("sm@v.example").Names[0]);
+        }
+
+        [Fact]
+        public void NameSpeltWithYoIsAName()
+        {
+            Assert.True(NamesDictionary.isName("Алёна"));
+            Assert.True(NamesDictionary.isName("Алена"));
+        }
+
+        /// <summary>
+        /// Outlook may give the sender's address in capitals; the pane looks it up lower-cased.
+        /// </summary>
+        [Fact]
+        public void SenderInCapitalsAndNotInTheBodyGetsTheBodysDetails()
+        {
+            var parser = new MailParser();
+            parser.ParseMail("Спасибо.\nС уважением,\nСергей Смирнов\nтел. +7 (383) 228-99-73\n", "S.Smirnov@Vektor.example", "Сергей Смирнов", "Счёт");
+            parser.AddFromToEntry("S.Smirnov@Vektor.example", "Сергей Смирнов");
+
+            Assert.Equal("+7 (383) 228-99-73", parser.GetDataByEmail("s.smirnov@vektor.example").Phone);
+        }
+
+        [Fact]
         public void QuotedBlockOfAReplyIsLeftOut()
         {
             MailParser parser = ParseReply();

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 using OutlookContactsParser;
 using Xunit;
 
@@ -40,6 +41,37 @@ namespace Bitrix24.Tests
             Assert.Contains(mails, m => m.ItemId == attachment.MailID);
         }
 
+        [Fact]
+        public void OpeningAMailThatIsGoneDoesNothing()
+        {
+            new MailReference(fixture.AddIn) { ItemId = "deleted-" + Guid.NewGuid().ToString("N") }.Open.Execute(null);
+            new AttachmentReference(fixture.AddIn) { MailID = "deleted-" + Guid.NewGuid().ToString("N") }.Open.Execute(null);
+        }
+
+        /// <summary>
+        /// An extension registered without its type's key, or with a DefaultIcon key that has no
+        /// value, has no icon.
+        /// </summary>
+        [Fact]
+        public void IconOfAnIncompleteRegistrationIsNone()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            try
+            {
+                Registry.ClassesRoot.CreateSubKey(".a" + tag).SetValue("", "Missing." + tag);
+                Registry.ClassesRoot.CreateSubKey(".b" + tag).SetValue("", "Blank." + tag);
+                Registry.ClassesRoot.CreateSubKey("Blank." + tag + "\\DefaultIcon");
+
+                Assert.Null(FileIcon.IconFromExtension("report.a" + tag));
+                Assert.Null(FileIcon.IconFromExtension("report.b" + tag));
+            }
+            finally
+            {
+                foreach (string key in new[] { ".a" + tag, ".b" + tag, "Blank." + tag })
+                    Registry.ClassesRoot.DeleteSubKeyTree(key, false);
+            }
+        }
+
         /// <summary>
         /// The example host starts an edition, which is refused its licence and finds the update,
         /// and shuts it down: the host's process then ends, so no thread of the add-in is left.
@@ -65,7 +97,7 @@ namespace Bitrix24.Tests
                 Assert.True(host.WaitForExit(60000), output);
                 Assert.Equal(0, host.ExitCode);
                 Assert.Contains("Licence: Failure", output);
-                Assert.Contains("Update: NotUpdated, version 1.5.0.0", output);
+                Assert.Contains("Update: NotUpdated, version 1.10.0.0", output);
                 Assert.Contains("Shut down", output);
             }
         }

@@ -49,6 +49,8 @@ namespace Bitrix24.Tests
 
             Assert.True(Utils.IsSameWeek(wednesday, wednesday.AddDays(-2)));
             Assert.False(Utils.IsSameWeek(wednesday, wednesday.AddDays(-3)));
+            // Last Sunday at a later hour than the Wednesday is still the week before.
+            Assert.False(Utils.IsSameWeek(wednesday, wednesday.AddDays(-3).AddHours(3)));
             Assert.False(Utils.IsSameWeek(wednesday, wednesday.AddDays(1)));
         }
     }
