@@ -133,15 +133,15 @@ namespace OutlookContactsParser
             Connect = new CommandClass(codeBox =>
                 {
                     var code = ((TextBox) codeBox).Text ?? "";
-                    // The empty check runs before trimming, so an account or code made only of
-                    // spaces still goes on to OAuth as an empty string.
+                    // Trimmed before the empty check, so an account or code made only of spaces
+                    // reports NoData.
+                    CRMAccount = CRMAccount.Trim();
+                    code = code.Trim();
                     if (CRMAccount.Length == 0 || code.Length == 0)
                     {
                         ConnectionResult = new AmoCRM.AuthenticationResult(AmoCRM.AuthenticationResult.ResultState.NoData);
                         return;
                     }
-                    CRMAccount = CRMAccount.Trim();
-                    code = code.Trim();
                     // The client's tokens are copied into UserName and Password even when the
                     // result is not Valid. Whatever the client holds after a failed exchange is
                     // what Finish will save.

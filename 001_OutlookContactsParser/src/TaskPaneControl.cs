@@ -273,7 +273,7 @@ namespace OutlookContactsParser
 													if (folders != "")
 														folders += ", ";
 
-													folders += "'" + folder.FolderPath + "'";
+													folders += "'" + folder.FolderPath.Replace("'", "''") + "'";
 												}
 											}
 
@@ -481,14 +481,14 @@ namespace OutlookContactsParser
 
 		public void HandleClientsFromCache(ContactDataAMOCRMEx[] contacts, List<string> searchEmails, int request_key)
 		{
-			// сбрасываем обработку, так как зарос кэширования успел устареть
-			if (request_key != cache_requests_key)
-				return;
-
 			// выполняем в основном потоке, чтобы не заморачиваться над проблемами LayoutTransform в комбобоксах
 			this.Invoke(new MethodInvoker(
 				delegate
 				{
+					// сбрасываем обработку, так как зарос кэширования успел устареть
+					if (request_key != cache_requests_key)
+						return;
+
 					// находим общие элементы
 					var knownEmails = contacts.SelectMany(contact => contact.emails);
 
@@ -549,16 +549,15 @@ namespace OutlookContactsParser
 					amo_contacts += 1;
 					amo_cont = contact as ContactDataAMOCRMEx;
 					// The search and attachment collections are created once per CRM id and
-					// shared; a contact seen again keeps the existing collections, so
+					// shared; a contact seen again gets the existing collections, so
 					// AdvancedSearch results keyed by "cid=" + id reach the same lists.
 					if (!mainAddin.searchResults.ContainsKey(amo_cont.id))
 					{
 						mainAddin.searchResults.Add(amo_cont.id, new DispatchedObservableCollection<MailReference>());
 						mainAddin.attachResults.Add(amo_cont.id, new DispatchedObservableCollection<AttachmentReference>());
-
-						amo_cont.Attachments = mainAddin.attachResults[amo_cont.id];
-						amo_cont.Mails = mainAddin.searchResults[amo_cont.id];
 					}
+					amo_cont.Attachments = mainAddin.attachResults[amo_cont.id];
+					amo_cont.Mails = mainAddin.searchResults[amo_cont.id];
 				}
 			}
 
@@ -603,10 +602,10 @@ namespace OutlookContactsParser
 					// AdvancedSearch calls for the same id.
 					if (!mainAddin.searchTimes.ContainsKey(contact.id) || mainAddin.searchTimes[contact.id] + mainAddin.advancedSearchTimeout < DateTime.UtcNow)
 					{
-						SearchEmailsByAddresses(contact.emails, contact.id);
-						// The time is recorded after the call even if the search threw inside
-						// SearchEmailsByAddresses, since that method swallows all exceptions.
+						// The time is recorded before the call; a search that throws inside
+						// SearchEmailsByAddresses removes it again, so the next call retries.
 						mainAddin.searchTimes[contact.id] = DateTime.UtcNow;
+						SearchEmailsByAddresses(contact.emails, contact.id);
 					}
 				}));
 		}
@@ -649,7 +648,7 @@ namespace OutlookContactsParser
 						if (folders != "")
 							folders += ", ";
 
-						folders += "'" + folder.FolderPath + "'";
+						folders += "'" + folder.FolderPath.Replace("'", "''") + "'";
 					}
 				}
 
@@ -657,7 +656,7 @@ namespace OutlookContactsParser
 				// to that contact.
 				mainAddin.Application.AdvancedSearch(folders, search, true, "cid=" + id);
 			}
-			catch (System.Exception) { }
+			catch (System.Exception) { mainAddin.searchTimes.Remove(id); }
 		}
 
 	}

@@ -62,10 +62,10 @@ namespace OutlookContactsParser
 
         public ClientsCache(ThisAddIn parent)
         {
-            EmailToId = new Dictionary<string, List<int>>();
+            EmailToId = new Dictionary<string, List<int>>(StringComparer.OrdinalIgnoreCase);
             IdToClients = new Dictionary<int, ContactDataAMOCRMEx>();
             IdToDate = new Dictionary<int, DateTime>();
-            EmailToDate = new Dictionary<string, DateTime>();
+            EmailToDate = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
 
             FastRequestsWaiting = new Queue<int>();
             SlowRequestWaiting = new Queue<int>();
@@ -107,6 +107,8 @@ namespace OutlookContactsParser
                 }
                 else
                 {
+                    // A deals signal that came after an earlier timeout must not end this wait.
+                    wait_event.Reset();
                     main.amocrm_client.GetDetailedClientByID(id, (ContactDataAMOCRMEx detailedData)=>
                     {
                         DateTime time;
@@ -246,13 +248,19 @@ namespace OutlookContactsParser
                             lock (EmailToId)
                             {
                                 time = DateTime.UtcNow;
-                                // Every requested email is timestamped, even one that matched no
-                                // contact. The empty list then spares a CRM call for five minutes.
+                                // Every requested email starts again from an empty list, so ids
+                                // the CRM no longer returns for it are dropped, and is
+                                // timestamped, even one that matched no contact. The empty list
+                                // then spares a CRM call for five minutes.
                                 foreach (string email in EmailsToGet)
                                 {
                                     if (!EmailToId.ContainsKey(email))
                                     {
                                         EmailToId.Add(email, new List<int>());
+                                    }
+                                    else
+                                    {
+                                        EmailToId[email].Clear();
                                     }
                                     EmailToDate[email] = time;
                                 }

@@ -86,13 +86,12 @@ namespace OutlookContactsParser
 					var _compEmail = emailTB.Text.ToLower();
 					var model = (AccordeonModel)this.DataContext;
 
-					// Compares the lowercased on-screen text to the stored Email exactly, so a
-					// contact matches only if its Email is already lowercase.
+					// Compares the lowercased on-screen text to the lowercased stored Email.
 					foreach (var c in model.Contacts) {
 						var exContact = c as ContactDataAMOCRMEx;
 						if (exContact != null) {
 
-							if (exContact.Email == _compEmail) {
+							if ((exContact.Email ?? "").ToLower() == _compEmail) {
 								ThisAddIn.Instance.taskPaneControl.HandleClientsFromCache(exContact);
 
 								tbiMails.UpdateLayout();

@@ -5,8 +5,8 @@
  * at a time, skips them while the licence isn't active, and logs failures instead of propagating
  * them, so results reach callers only through callbacks. Every request shares one web client wb,
  * whose Authorization header MakeOAuthRequest sets, along with the field ids and status names
- * loaded by GetAccountInfo. A static timer runs the refresh path, and the request helpers sign in
- * again and retry on HTTP protocol errors.
+ * loaded by GetAccountInfo. A static timer runs the refresh path, and the request helpers refresh
+ * the token and retry on HTTP protocol errors.
  */
 using System;
 using System.Collections;
@@ -103,6 +103,11 @@ namespace OutlookContactsParser
 		/// </summary>
 		private BlockingCollection<VoidCallback> _taskQueue;
 		/// <summary>
+		/// Held by each queued task and by the refresh timer's handler, so the two never use wb
+		/// and the account dictionaries at once.
+		/// </summary>
+		private readonly object requestLock = new object();
+		/// <summary>
 		/// Checked after each task, so HandleTasks leaves without draining what is still queued.
 		/// </summary>
 		private volatile bool need_stop;
@@ -180,7 +185,11 @@ namespace OutlookContactsParser
 					{
 						continue;
 					}
-					task();
+					// The refresh timer takes the same lock, so it waits for this task.
+					lock (requestLock)
+					{
+						task();
+					}
 				}
 				catch (System.Net.WebException e)
 				{
@@ -373,10 +382,21 @@ namespace OutlookContactsParser
 		private void refreshTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
 			// The handler runs on a thread-pool thread, not the task queue, and stops the timer
-			// first so it fires once per arming. It calls the internal variant, which has no
-			// catch.
+			// first so it fires once per arming. It holds requestLock, so it never runs
+			// beside a queued request on the shared web client and dictionaries. A refresh that
+			// throws arms the timer again, so it is tried at the next interval.
 			refreshTimer.Stop();
-			OAuthRefreshTokenInternal(Properties.Settings.Default.CRMAccount, RefreshToken);
+			lock (requestLock)
+			{
+				try
+				{
+					OAuthRefreshTokenInternal(Properties.Settings.Default.CRMAccount, RefreshToken);
+				}
+				catch (System.Exception)
+				{
+					StartRefreshTimer();
+				}
+			}
 		}
 
 		/// <summary>
@@ -458,10 +478,10 @@ namespace OutlookContactsParser
 
 		/// <summary>
 		/// Runs func and returns its bytes, calling wb.CloseConnection for the address when the
-		/// body is empty. After a protocol error it signs in with the stored account and the
-		/// UserName and Password settings. Retries happen at retryCount 0, 1 and 2, and a failure
-		/// at 3 is rethrown, so there are at most four attempts. Other web errors are rethrown at
-		/// once.
+		/// body is empty. After a protocol error it refreshes the token with the stored account and
+		/// the refresh token kept in the Password setting. Retries happen at retryCount 0, 1 and
+		/// 2, and a failure at 3 is rethrown, so there are at most four attempts. Other web errors
+		/// are rethrown at once.
 		/// </summary>
 		private byte[] DownloadUniversal(Uri address, Func<byte[]> func, int retryCount = 0)
 		{
@@ -480,7 +500,7 @@ namespace OutlookContactsParser
 				if (e.Status == WebExceptionStatus.ProtocolError)
 				{
 					var settings = Properties.Settings.Default;
-					AuthentificateInternal(settings.CRMAccount, settings.UserName, settings.Password);
+					OAuthRefreshToken(settings.CRMAccount, settings.Password);
 
 					// Пробуем отправить запрос еще раз
 					if (retryCount < 3)
@@ -555,12 +575,14 @@ namespace OutlookContactsParser
 
 		/// <summary>
 		/// Loads tasks for every deal of contact and parses them into it in place on the queue
-		/// thread. With no deals only filter[entity_type]=leads is sent.
+		/// thread. With no deals nothing is requested, since the filter would then name no lead.
 		/// </summary>
 		public void GetTasksAssociatedToDeals(ContactDataAMOCRMEx contact)
 		{
 			_taskQueue.Add(delegate () 
 			{
+				if (contact.Deals.Count == 0)
+					return;
 				var server = new Uri("https://" + Properties.Settings.Default.CRMAccount + ".amocrm.ru");
 
 				string filter_string = "filter[entity_type]=leads&" + string.Join("&", contact.Deals.Select(deal => "filter[entity_id][]=" + deal.Id.ToString()));

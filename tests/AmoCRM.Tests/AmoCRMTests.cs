@@ -113,6 +113,45 @@ namespace AmoCRM.Tests
         }
 
         [Fact]
+        public void ContactWithoutDealsGetsNoDealTasks()
+        {
+            ContactDataAMOCRMEx contact = new ContactDataAMOCRMEx();
+            ManualResetEvent after = new ManualResetEvent(false);
+
+            client.GetTasksAssociatedToDeals(contact);
+            // The queue runs in order: once a later call is answered, the tasks call has run.
+            client.GetDealsStringByEmail("ivan.petrov@romashka.example", "1000", (l, u, s) => after.Set());
+
+            Assert.True(after.WaitOne(CrmTimeout));
+            Assert.Empty(contact.Tasks);
+        }
+
+        /// <summary>
+        /// A client that holds no valid access token, as after it expired, gets a new one with the
+        /// saved refresh token and repeats the call.
+        /// </summary>
+        [Fact]
+        public void CallRefusedForItsTokenRefreshesItAndIsRepeated()
+        {
+            OutlookContactsParser.AmoCRM fresh = new OutlookContactsParser.AmoCRM(addIn);
+            try
+            {
+                string text = null;
+                ManualResetEvent answered = new ManualResetEvent(false);
+
+                fresh.GetDetailedClientByID(1000, (string t) => { text = t; answered.Set(); });
+
+                Assert.True(answered.WaitOne(CrmTimeout));
+                Assert.Contains("Иван Петров", text);
+                Assert.Equal(fresh.RefreshToken, AddInSettings.Default.Password);
+            }
+            finally
+            {
+                fresh.Finish();
+            }
+        }
+
+        [Fact]
         public void AddedContactIsFoundWithItsNewCompanyWhichTheNextContactReuses()
         {
             string tag = Guid.NewGuid().ToString("N");
