@@ -44,8 +44,8 @@ namespace Bitrix24.Tests
         [Fact]
         public void OpeningAMailThatIsGoneDoesNothing()
         {
-            new MailReference(fixture.AddIn) { ItemId = "deleted-" + Guid.NewGuid().ToString("N") }.Open.Execute(null);
-            new AttachmentReference(fixture.AddIn) { MailID = "deleted-" + Guid.NewGuid().ToString("N") }.Open.Execute(null);
+            Assert.Null(Record.Exception(() => new MailReference(fixture.AddIn) { ItemId = "deleted-" + Guid.NewGuid().ToString("N") }.Open.Execute(null)));
+            Assert.Null(Record.Exception(() => new AttachmentReference(fixture.AddIn) { MailID = "deleted-" + Guid.NewGuid().ToString("N") }.Open.Execute(null)));
         }
 
         /// <summary>
