@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace OutlookContactsParser
 {
     /// <summary>
@@ -15,9 +13,4 @@ namespace OutlookContactsParser
         Pager,
         Other
     }
-    /// <summary>
-    /// The key is passed back so a receiver can match results to the cache request that produced
-    /// them.
-    /// </summary>
-    public delegate void DetailedContactsCallbackWithKey(ContactDataAMOCRMEx[] contacts, List<string> searchMails, int cache_request_key);
 }
