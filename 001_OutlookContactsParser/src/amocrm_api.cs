@@ -52,7 +52,7 @@ namespace OutlookContactsParser
 				State = state;
 				if (State == ResultState.InValid)
 				{
-					errorCodeToString(statusCode);
+					setErrorFromStatusCode(statusCode);
 				}
 			}
 
@@ -67,7 +67,7 @@ namespace OutlookContactsParser
 			public ResultState State { get; private set; }
 			public string Error { get; private set; }
 
-			private void errorCodeToString(System.Net.HttpStatusCode statusCode)
+			private void setErrorFromStatusCode(System.Net.HttpStatusCode statusCode)
 			{
 				switch (statusCode)
 				{
@@ -122,12 +122,12 @@ namespace OutlookContactsParser
 		/// These ids are kept as strings and turned into numbers with int.Parse when AddUser builds
 		/// fields; each stays null until GetAccountInfo finds the matching field.
 		/// </summary>
-		private String phone_enum_id;
-		private String phone_custom_enum;
-		private String email_enum_id;
-		private String email_custom_enum;
+		private String phone_field_id;
+		private String phone_default_enum_id;
+		private String email_field_id;
+		private String email_default_enum_id;
 		private int current_user_id;
-		private String position_enum_id;
+		private String position_field_id;
 		public string AccessToken { get; private set; }
 		public string RefreshToken { get; private set; }
 		public int ExpiresSeconds { get; private set; }
@@ -243,7 +243,7 @@ namespace OutlookContactsParser
 		/// holds the text true. GetAccountInfo is then queued rather than called, so it runs after
 		/// the current queue task. No status code is passed, so Error stays null.
 		/// </summary>
-		private AuthenticationResult AuthentificateInternal(String crmAccount, String username, String hash)
+		private AuthenticationResult AuthenticateInternal(String crmAccount, String username, String hash)
 		{
 			var server = new Uri("https://" + crmAccount + ".amocrm.ru");
 			var authURL = new Uri(server, "/private/api/auth.php");
@@ -254,10 +254,9 @@ namespace OutlookContactsParser
 
 			wb.ClearCookies();
 			var response = wb.UploadValues(authURL, values);
-			var headers = wb.ResponseHeaders;
-			var json = Encoding.UTF8.GetString(response);
+			var xml = Encoding.UTF8.GetString(response);
 
-			var xdoc = XDocument.Parse(json);
+			var xdoc = XDocument.Parse(xml);
 			var authResult = (from root in xdoc.Elements("root")
 							from auth in root.Elements("auth")
 							select auth.Value).FirstOrDefault();
@@ -284,10 +283,10 @@ namespace OutlookContactsParser
 			wc.Headers.Add("Accept", "application/json");
 			wc.Headers.Add("Content-Type", "application/json");
 
-			var response = wc.UploadData(url, "POST", Encoding.Default.GetBytes(postData.ToString()));
+			var response = wc.UploadData(url, "POST", Encoding.Default.GetBytes(postData));
 			var json = Encoding.UTF8.GetString(response);
 			JObject jObject = JObject.Parse(json);
-			AccessToken = jObject["access_token"].ToString() ?? "";
+			AccessToken = jObject["access_token"].ToString();
 			if (string.IsNullOrEmpty(AccessToken)) {
 				return new AuthenticationResult(AuthenticationResult.ResultState.InValid);
 			}
@@ -412,17 +411,14 @@ namespace OutlookContactsParser
 			}
 			catch (System.Net.WebException e)
 			{
-				AuthenticationResult ret = null;
 				if (e.Status == WebExceptionStatus.ProtocolError)
-					ret = new AuthenticationResult(AuthenticationResult.ResultState.InValid, ((System.Net.HttpWebResponse)e.Response).StatusCode);
+					return new AuthenticationResult(AuthenticationResult.ResultState.InValid, ((System.Net.HttpWebResponse)e.Response).StatusCode);
 				else
-					ret = new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.NotFound);
-				return ret;
+					return new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.NotFound);
 			}
 			catch (System.Exception)
 			{
-				var ret = new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.BadRequest);
-				return ret;
+				return new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.BadRequest);
 			}
 		}
 
@@ -437,17 +433,14 @@ namespace OutlookContactsParser
 			}
 			catch (System.Net.WebException e)
 			{
-				AuthenticationResult ret = null;
 				if (e.Status == WebExceptionStatus.ProtocolError)
-					ret = new AuthenticationResult(AuthenticationResult.ResultState.InValid, ((System.Net.HttpWebResponse)e.Response).StatusCode);
+					return new AuthenticationResult(AuthenticationResult.ResultState.InValid, ((System.Net.HttpWebResponse)e.Response).StatusCode);
 				else
-					ret = new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.NotFound);
-				return ret;
+					return new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.NotFound);
 			}
 			catch (System.Exception)
 			{
-				var ret = new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.BadRequest);
-				return ret;
+				return new AuthenticationResult(AuthenticationResult.ResultState.InValid, System.Net.HttpStatusCode.BadRequest);
 			}
 		}
 
@@ -590,9 +583,9 @@ namespace OutlookContactsParser
 				var response = DownloadUri(url);
 
 				var json = Encoding.UTF8.GetString(response);
-				// A leading char 65279 is dropped before the body is parsed; the later reads do
+				// A leading char '\uFEFF' is dropped before the body is parsed; the later reads do
 				// the same.
-				if (json.Length > 0 && json[0] == 65279)
+				if (json.Length > 0 && json[0] == '\uFEFF')
 				{
 					json = json.Substring(1);
 				}
@@ -602,7 +595,7 @@ namespace OutlookContactsParser
 
 		/// <summary>
 		/// Looks up each non-empty address separately and merges the hits into one JSON array
-		/// string for the callback. The filter field comes from email_enum_id, so GetAccountInfo
+		/// string for the callback. The filter field comes from email_field_id, so GetAccountInfo
 		/// must have run first.
 		/// </summary>
 		public void GetClientStringByEmails(IEnumerable<string> emails, TextCallback callback)
@@ -617,25 +610,25 @@ namespace OutlookContactsParser
 					if (email == null || email == "")
 						continue;
 
-					string haUrlPart = "";
+					string query = "";
 					string[] emailParts = email.Split('@');
 					if (emailParts.Length > 0)
 					{
-						haUrlPart = "?with=leads&filter[custom_fields_values]["+ email_enum_id + "][]=" + UrlEncode(emailParts[0]);
+						query = "?with=leads&filter[custom_fields_values]["+ email_field_id + "][]=" + UrlEncode(emailParts[0]);
 					}
-					// haUrlPart begins with ?, so resolving it against urlContacts keeps
+					// query begins with ?, so resolving it against urlContacts keeps
 					// /api/v4/contacts and only sets the query.
-					var urlContactsPath = new Uri(urlContacts, haUrlPart);
-					var response = DownloadUri(urlContactsPath);
+					var searchUrl = new Uri(urlContacts, query);
+					var response = DownloadUri(searchUrl);
 
 					var json = Encoding.UTF8.GetString(response);
-					if (json.Length > 0 && json[0] == 65279)
+					if (json.Length > 0 && json[0] == '\uFEFF')
 					{
 						json = json.Substring(1);
 					}
 
-					JArray curJson = XMLContactParser.GetContactsWithEmailtoJArray(json, email);
-					jArray = XMLContactParser.UnionContactsList(jArray, curJson);
+					JArray matches = XMLContactParser.GetContactsWithEmailtoJArray(json, email);
+					jArray = XMLContactParser.UnionContactsList(jArray, matches);
 				}
 				callback.Invoke(jArray.ToString());
 			});
@@ -670,41 +663,41 @@ namespace OutlookContactsParser
 				JObject json_object = new JObject();
 				json_object["name"] = name;
 				JArray custom_fields = new JArray();
-				if (position != null && position_enum_id != null && position.Length > 0)
+				if (position != null && position_field_id != null && position.Length > 0)
 				{
 
 					JObject position_object = new JObject();
-					position_object["field_id"] = int.Parse(position_enum_id);
+					position_object["field_id"] = int.Parse(position_field_id);
 					JObject position_item = new JObject();
 					position_item["value"] = position;
 					position_object["values"] = new JArray();
 					((JArray)position_object["values"]).Add(position_item);
 					custom_fields.Add(position_object);
 				}
-				if (email != null && email_enum_id != null && email.Length > 0)
+				if (email != null && email_field_id != null && email.Length > 0)
 				{
 					JObject email_object = new JObject();
-					email_object["field_id"] = int.Parse(email_enum_id);
+					email_object["field_id"] = int.Parse(email_field_id);
 					JObject email_item = new JObject();
 					email_item["value"] = email;
 					// The enum id defaults to the first enum GetAccountInfo found for the field.
-					if (email_custom_enum != null)
+					if (email_default_enum_id != null)
 					{
-						email_item["enum_id"] = int.Parse(email_custom_enum);
+						email_item["enum_id"] = int.Parse(email_default_enum_id);
 					}
 					email_object["values"] = new JArray();
 					((JArray)email_object["values"]).Add(email_item);
 					custom_fields.Add(email_object);
 				}
-				if (phone != null && phone_enum_id != null && phone.Length > 0)
+				if (phone != null && phone_field_id != null && phone.Length > 0)
 				{
 					JObject phone_object = new JObject();
-					phone_object["field_id"] = int.Parse(phone_enum_id);
+					phone_object["field_id"] = int.Parse(phone_field_id);
 					JObject phone_item = new JObject();
 					phone_item["value"] = phone;
-					if (phone_custom_enum != null)
+					if (phone_default_enum_id != null)
 					{
-						phone_item["enum_id"] = int.Parse(phone_custom_enum);
+						phone_item["enum_id"] = int.Parse(phone_default_enum_id);
 					}
 					phone_object["values"] = new JArray();
 					((JArray)phone_object["values"]).Add(phone_item);
@@ -739,8 +732,7 @@ namespace OutlookContactsParser
 					to_post_object["to_entity_id"] = existingCompany["id"];
 					to_post_object["to_entity_type"] = "companies";
 					to_post.Add(to_post_object);
-					var response_link = UploadData(url_link, Encoding.UTF8.GetBytes(to_post.ToString()));
-					var json_link = Encoding.UTF8.GetString(response_link);
+					UploadData(url_link, Encoding.UTF8.GetBytes(to_post.ToString()));
 				}
 				on_finish.Invoke();
 			});
@@ -752,8 +744,8 @@ namespace OutlookContactsParser
 		/// </summary>
 		public JObject GetCompanyInfo(string companyId, Uri amocrmUrl)
 		{
-			var urlContactsPath = new Uri(amocrmUrl, "/api/v4/companies/" + companyId);
-			var response = DownloadUri(urlContactsPath);
+			var companyUrl = new Uri(amocrmUrl, "/api/v4/companies/" + companyId);
+			var response = DownloadUri(companyUrl);
 			var json = Encoding.UTF8.GetString(response);
 			if (json != "")
 				return JObject.Parse(json);
@@ -766,8 +758,8 @@ namespace OutlookContactsParser
 		/// </summary>
 		private JObject GetCompanyInfoByName(string companyName, Uri amocrmUrl)
 		{
-			var urlContactsPath = new Uri(amocrmUrl, "/api/v4/companies?filter[name]=" + UrlEncode(companyName));
-			var response = DownloadUri(urlContactsPath);
+			var companiesUrl = new Uri(amocrmUrl, "/api/v4/companies?filter[name]=" + UrlEncode(companyName));
+			var response = DownloadUri(companiesUrl);
 			var json = Encoding.UTF8.GetString(response);
 			if (json != "")
 			{
@@ -786,12 +778,12 @@ namespace OutlookContactsParser
 		/// </summary>
 		private JObject CreateCompany(string companyName, Uri amocrmUrl)
 		{
-			var urlContactsPath = new Uri(amocrmUrl, "/api/v4/companies");
+			var companiesUrl = new Uri(amocrmUrl, "/api/v4/companies");
 			JArray postJson = new JArray();
 			JObject json_object = new JObject();
 			json_object["name"] = companyName;
 			postJson.Add(json_object);
-			var response = UploadData(urlContactsPath, Encoding.UTF8.GetBytes(postJson.ToString()));
+			var response = UploadData(companiesUrl, Encoding.UTF8.GetBytes(postJson.ToString()));
 			var json = Encoding.UTF8.GetString(response);
 			JObject jObject = JObject.Parse(json);
 			return (JObject)jObject["_embedded"]["companies"][0];
@@ -812,12 +804,11 @@ namespace OutlookContactsParser
 
 				var response = UploadValues(urlContactsDetail, values);
 				var json = Encoding.UTF8.GetString(response);
-				if (json.Length > 0 && json[0] == 65279)
+				if (json.Length > 0 && json[0] == '\uFEFF')
 				{
 					json = json.Substring(1);
 				}
-				string retString = XMLContactParser.GetContactFromRoot(json);
-				callback.Invoke(retString);
+				callback.Invoke(XMLContactParser.GetContactFromRoot(json));
 			});
 		}
 
@@ -835,11 +826,11 @@ namespace OutlookContactsParser
 				var urlContactsPath = new Uri(urlContactsDetail, "");
 				var response = DownloadUri(urlContactsPath);
 				var json = Encoding.UTF8.GetString(response);
-				if (json.Length > 0 && json[0] == 65279)
+				if (json.Length > 0 && json[0] == '\uFEFF')
 				{
 					json = json.Substring(1);
 				}
-				var contact = XMLContactParser.GetContactFromRootJSon(json, phones_types, this);
+				var contact = XMLContactParser.GetContactFromRootJson(json, phones_types, this);
 				if (contact == null)
 				{
 					callback.Invoke(null);
@@ -850,7 +841,7 @@ namespace OutlookContactsParser
 				response = DownloadUri(url);
 
 				json = Encoding.UTF8.GetString(response);
-				if (json.Length > 0 && json[0] == 65279)
+				if (json.Length > 0 && json[0] == '\uFEFF')
 				{
 					json = json.Substring(1);
 				}
@@ -886,14 +877,14 @@ namespace OutlookContactsParser
 				JObject pipeline = (JObject)jArray.First();
 				JArray pipeline_statuses = (JArray)pipeline["_embedded"]["statuses"];
 				deals_statuses.Clear();
-				foreach (JObject status in ((JToken)pipeline_statuses).Children<JObject>())
+				foreach (JObject status in pipeline_statuses.Children<JObject>())
 				{
 					String name = status["name"].ToString();
 					String status_id = status["id"].ToString();
 					deals_statuses[Convert.ToInt32(status_id)] = name;
 				}
 				// Получение ID поля "Должность" (код POSITION) и телефонов тоже
-				position_enum_id = phone_enum_id = email_enum_id = null;
+				position_field_id = phone_field_id = email_field_id = null;
 				// Only the three field ids are reset; the default enum ids and phones_types keep
 				// their previous values when the matching field now has no enums.
 				url = new Uri(server, "/api/v4/contacts/custom_fields");
@@ -901,24 +892,24 @@ namespace OutlookContactsParser
 				json = Encoding.UTF8.GetString(response);
 				jObject = JObject.Parse(json);
 				var customFields = (JArray)jObject["_embedded"]["custom_fields"];
-				foreach (JObject customField in ((JToken)customFields).Children<JObject>())
+				foreach (JObject customField in customFields.Children<JObject>())
 				{
 					if (customField["code"] != null && customField["id"] != null)
 					{
 						if (customField["code"].ToString() == "POSITION")
 						{
-							position_enum_id = customField["id"].ToString();
+							position_field_id = customField["id"].ToString();
 						}
 						if (customField["code"].ToString() == "PHONE")
 						{
-							phone_enum_id = customField["id"].ToString();
+							phone_field_id = customField["id"].ToString();
 							if (customField["enums"] != null)
 							{
 								var phones_enums = (JArray)customField["enums"];
 								phones_types.Clear();
 								// The first listed enum becomes the default type for new phone
 								// numbers.
-								phone_custom_enum = phones_enums[0]["id"].ToString();
+								phone_default_enum_id = phones_enums[0]["id"].ToString();
 								foreach (JObject phone_info in phones_enums)
 								{
 									phones_types[int.Parse(phone_info["id"].ToString())] = phone_info["value"].ToString();
@@ -927,11 +918,11 @@ namespace OutlookContactsParser
 						}
 						if (customField["code"].ToString() == "EMAIL")
 						{
-							email_enum_id = customField["id"].ToString();
+							email_field_id = customField["id"].ToString();
 							if (customField["enums"] != null)
 							{
 								var emails_enums = (JArray)customField["enums"];
-								email_custom_enum = emails_enums[0]["id"].ToString();
+								email_default_enum_id = emails_enums[0]["id"].ToString();
 							}
 						}
 					}

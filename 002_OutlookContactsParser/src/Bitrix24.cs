@@ -40,11 +40,11 @@ namespace OutlookContactsParser
             this.m_bitrixTaskQueue = new BlockingCollection<VoidCallback>();
             this.m_companyNames = new Dictionary<int, string>();
             this.m_companyIds = new Dictionary<string, int>();
-            this.m_companiesBuiled = false;
+            this.m_companiesLoaded = false;
 
             this.m_bitrixThread = new Thread(this.threadFunc);
             this.m_bitrixThread.Start();
-            m_validUserId = false;
+            m_userInfoLoaded = false;
             m_userId = 0;
             m_userName = "";
         }
@@ -75,7 +75,7 @@ namespace OutlookContactsParser
                 }
                 catch (Bitrix24Authenticator.RefreshTokenExpiredException)
                 {
-                    m_addIn.NotifyAutenticationExpired();
+                    m_addIn.NotifyAuthenticationExpired();
                 }
                 catch (Exception e)
                 {
@@ -92,43 +92,43 @@ namespace OutlookContactsParser
 
         private void getUserInfo()
         {
-            string webAddress1 =String.Format("https://{0}/rest/user.current.json?auth={1}", this.m_authenticator.getBitrixPortal(), this.m_authenticator.getAccessToken());
+            string webAddress =String.Format("https://{0}/rest/user.current.json?auth={1}", this.m_authenticator.getBitrixPortal(), this.m_authenticator.getAccessToken());
                 
                 
-            using (WebClient wc1 = new WebClient())
+            using (WebClient wc = new WebClient())
             {
-                string json1 = wc1.DownloadString(webAddress1);
-                JObject jo1 = JObject.Parse(json1);
+                string json = wc.DownloadString(webAddress);
+                JObject jo = JObject.Parse(json);
 
                 // The user id and name are fetched once, on first use, and then cached for the
                 // life of the instance. NAME and LAST_NAME are each optional. With both present
                 // the result is "NAME LAST_NAME"; with only LAST_NAME it has a leading space.
-                m_userId = Convert.ToInt32((string)jo1["result"]["ID"]);
-                if (!IsNullOrEmpty(jo1["result"]["NAME"]))
-                m_userName = (string)jo1["result"]["NAME"];
-                if (!IsNullOrEmpty(jo1["result"]["LAST_NAME"]))
-                    m_userName = String.Format("{0} {1}", m_userName, (string)jo1["result"]["LAST_NAME"]);
+                m_userId = Convert.ToInt32((string)jo["result"]["ID"]);
+                if (!IsNullOrEmpty(jo["result"]["NAME"]))
+                m_userName = (string)jo["result"]["NAME"];
+                if (!IsNullOrEmpty(jo["result"]["LAST_NAME"]))
+                    m_userName = String.Format("{0} {1}", m_userName, (string)jo["result"]["LAST_NAME"]);
 
-                m_validUserId = true;
+                m_userInfoLoaded = true;
             }
         }
         private int getUserId()
         {
-            if (!m_validUserId)
+            if (!m_userInfoLoaded)
                 getUserInfo();
             return m_userId;
         }
         private string getUserName()
         {
-            if (!m_validUserId)
+            if (!m_userInfoLoaded)
                 getUserInfo();
             return m_userName;
         }
 
         private void parseCompanyList(JObject jobject)
         {
-            var contacts = (JArray)jobject["result"];
-            foreach (JObject company in contacts)
+            var companies = (JArray)jobject["result"];
+            foreach (JObject company in companies)
             {
                 int id = Convert.ToInt32((string)company["ID"]);
                 string title = (string)company["TITLE"];
@@ -172,7 +172,7 @@ namespace OutlookContactsParser
             }
             // The full list is loaded at most once per instance. Later misses fall back to the
             // filtered single-company queries.
-            m_companiesBuiled = true;
+            m_companiesLoaded = true;
         }
         
         private void updateCompanyList(string name)
@@ -209,7 +209,7 @@ namespace OutlookContactsParser
         {
             if (!this.m_companyNames.ContainsKey(id))
             {
-                if (!this.m_companiesBuiled)
+                if (!this.m_companiesLoaded)
                     this.loadCompanyList();
                 else
                     this.updateCompanyList(id);           
@@ -227,7 +227,7 @@ namespace OutlookContactsParser
             // when both leave the title unknown is a new company created.
             if (!this.m_companyIds.ContainsKey(name))
             {
-                if (!this.m_companiesBuiled)
+                if (!this.m_companiesLoaded)
                     this.loadCompanyList();
 
                 this.updateCompanyList(name);
@@ -236,10 +236,10 @@ namespace OutlookContactsParser
                 return m_companyIds[name];
             // Creates the company on the portal, assigned to the current user. The new id and
             // title are cached in both maps so the next lookup needs no request.
-            return getNewCompany(name);
+            return createCompany(name);
         }
 
-        private int getNewCompany(string name)
+        private int createCompany(string name)
         {
             string webAddress = String.Format("https://{0}/rest/crm.company.add.json", this.m_authenticator.getBitrixPortal());
             
@@ -492,8 +492,7 @@ namespace OutlookContactsParser
             {
                 // The query is sent as a form-encoded POST body, with the auth token included. The
                 // raw response bytes are returned for the caller to decode as UTF-8.
-                var content = wc.UploadValues(webAddress, query);
-                return content;
+                return wc.UploadValues(webAddress, query);
             }
         }
 
@@ -533,7 +532,7 @@ namespace OutlookContactsParser
                 addContactsCompanyName((JArray)jo["result"]);
 
 
-                JObject json1 = (JObject)((JArray)jo["result"])[0];
+                JObject contact = (JObject)((JArray)jo["result"])[0];
 
                 webAddress = String.Format("https://{0}/rest/crm.activity.list.json", this.m_authenticator.getBitrixPortal());
 
@@ -570,7 +569,7 @@ namespace OutlookContactsParser
                 
                 
                 addTasksTypeName(tasks);
-                callback.Invoke(new ContactDataAMOCRMEx(json1, tasks));
+                callback.Invoke(new ContactDataAMOCRMEx(contact, tasks));
             });
         }
 
@@ -686,9 +685,9 @@ namespace OutlookContactsParser
 
         private Dictionary<int, string> m_companyNames;
         private Dictionary<string, int> m_companyIds;
-        private bool m_companiesBuiled;
+        private bool m_companiesLoaded;
 
-        private bool m_validUserId;
+        private bool m_userInfoLoaded;
         private int m_userId;
         private string m_userName;
      }

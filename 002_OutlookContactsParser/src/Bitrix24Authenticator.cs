@@ -77,8 +77,8 @@ namespace OutlookContactsParser
 
                 using (WebClient client = new WebClient())
                 {
-                    string responce = client.DownloadString(url);
-                    authenticator.parseServerResponse(responce);
+                    string response = client.DownloadString(url);
+                    authenticator.parseServerResponse(response);
                     // The state moves to ValidTokenState only after the download and parse
                     // succeed. If either throws, the state stays here and safeCall reports the
                     // failure.
@@ -156,8 +156,8 @@ namespace OutlookContactsParser
 
                 using (WebClient client = new WebClient())
                 {
-                    string responce = client.DownloadString(url);
-                    authenticator.parseServerResponse(responce);
+                    string response = client.DownloadString(url);
+                    authenticator.parseServerResponse(response);
                 }
             }
         }
@@ -278,7 +278,7 @@ namespace OutlookContactsParser
                 State = state;
                 if (State == ResultState.InValid)
                 {
-                    errorCodeToString(statusCode);
+                    setErrorFromStatusCode(statusCode);
                 }
             }
 
@@ -291,7 +291,7 @@ namespace OutlookContactsParser
 
             public string Error { get; private set; }
 
-            private void errorCodeToString(HttpStatusCode statusCode)
+            private void setErrorFromStatusCode(HttpStatusCode statusCode)
             {
                 // 400 and 403 get their own messages and every other status gets a general
                 // connection message. Because of safeCall's mapping, network failures fall into
@@ -363,30 +363,25 @@ namespace OutlookContactsParser
             }
             catch (WebException ex)
             {
-                AuthenticationResult result = null;
                 // ProtocolError means the server answered with an HTTP error status, so that
                 // response's status code picks the message. Other failures such as name resolution
                 // or timeouts are reported as NotFound.
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
-                    result = new AuthenticationResult(AuthenticationResult.ResultState.InValid,
+                    return new AuthenticationResult(AuthenticationResult.ResultState.InValid,
                                                         ((HttpWebResponse)ex.Response).StatusCode);
                 }
                 else
                 {
-                    result = new AuthenticationResult(AuthenticationResult.ResultState.InValid,
+                    return new AuthenticationResult(AuthenticationResult.ResultState.InValid,
                                                         HttpStatusCode.NotFound);
                 }
-
-                return result;
             }
             catch (Exception)
             {
                 // Non-web failures, such as a malformed JSON response, are reported as BadRequest.
-                AuthenticationResult result = new AuthenticationResult(
+                return new AuthenticationResult(
                     AuthenticationResult.ResultState.InValid, HttpStatusCode.BadRequest);
-
-                return result;
             }
         }
         #endregion

@@ -191,7 +191,7 @@ namespace OutlookContactsParser
                         }
                         lock(EmailToId)
                         {
-                            var now2 = DateTime.UtcNow;
+                            var fetchTime = DateTime.UtcNow;
                             // Every fetched e-mail starts again from an empty list, so ids the CRM
                             // no longer returns for it are dropped, and one that matched no
                             // contact gets a timestamp, so a miss is cached for five minutes too.
@@ -202,7 +202,7 @@ namespace OutlookContactsParser
                                 else
                                     EmailToId[email].Clear();
 
-                                EmailToDate[email] = now2;
+                                EmailToDate[email] = fetchTime;
                             }
                             foreach(var contactBaseData in contacts) 
                             {
@@ -214,21 +214,21 @@ namespace OutlookContactsParser
                                     // responses list the same e-mail.
                                     if(!EmailToId[email].Contains(contactBaseData.id))
                                         EmailToId[email].Add(contactBaseData.id);
-                                    EmailToDate[email] = now2;
+                                    EmailToDate[email] = fetchTime;
                                 }
                             }
                         }
                     });
                 }
                 
-                DateTime now3 = DateTime.UtcNow;
+                DateTime queueCheckTime = DateTime.UtcNow;
                 lock (IdToDate)
                 {
                     foreach (var id in IdToReturn)
                     {
                         // Ids never detailed, or detailed an hour or more ago, go to the slow
                         // queue; Contains avoids duplicates there.
-                        if (!IdToDate.ContainsKey(id) || IdToDate[id] + this.SlowRequestExpired <= now3)
+                        if (!IdToDate.ContainsKey(id) || IdToDate[id] + this.SlowRequestExpired <= queueCheckTime)
                         {
                             if (!SlowRequestWaiting.Contains(id))  
                                 SlowRequestWaiting.Enqueue(id);

@@ -88,18 +88,18 @@ namespace OutlookContactsParser
             OpenCompanyPageCommand = new OpenCompanyPage();
             OpenUserPageCommand = new OpenUserPage();
 
-            Contacts.CollectionChanged += Events_NotificationAdded;
-            Notifications.CollectionChanged += Events_NotificationAdded;
+            Contacts.CollectionChanged += Collection_Changed;
+            Notifications.CollectionChanged += Collection_Changed;
             Properties.Settings.Default.PropertyChanged += Settings_PropertyChanged;
             _main.ConnectionStateResultArrived += ConnectionState_ResultArrived;
             _main.LicenseStateResultArrived += LicenseState_ResultArrived;
             _main.UpdateStateResultArrived += UpdateState_ResultArrived;
-            _main.AutheticationExpired += AutheticationExpired;
+            _main.AuthenticationExpired += AuthenticationExpired;
 
             UpdateConnectionState();
             UpdateLicenseState();
             if (_main.UpdateState == UpdateChecker.UpdateState.NotUpdated)
-                ToggleUpdateNotification();
+                ShowUpdateNotification();
         }
 
         public AccordeonState State
@@ -199,21 +199,20 @@ namespace OutlookContactsParser
 
         private FlowDocument GetUpdateMessage()
         {
-            string text = "Доступно обновление до ";
-            var paragraph = new Paragraph(new Run(text + "версии " + _main.update_checker.VersionAvailable));
+            string prefix = "Доступно обновление до ";
+            var paragraph = new Paragraph(new Run(prefix + "версии " + _main.update_checker.VersionAvailable));
             // Offset skips the leading text plus one position for entering the Run, so the bold
             // underlined span covers "версии" and the version number.
-            var start = paragraph.ContentStart.GetPositionAtOffset(text.Length + 1);
+            var start = paragraph.ContentStart.GetPositionAtOffset(prefix.Length + 1);
             var end = paragraph.ContentEnd.GetPositionAtOffset(-1);
-            var downloadCounter = new Span(start, end);
-            downloadCounter.FontWeight = FontWeights.Bold;
-            downloadCounter.TextDecorations = TextDecorations.Underline;
+            var versionSpan = new Span(start, end);
+            versionSpan.FontWeight = FontWeights.Bold;
+            versionSpan.TextDecorations = TextDecorations.Underline;
 
-            var message = new FlowDocument(paragraph);
-            return message;
+            return new FlowDocument(paragraph);
         }
 
-        private void ToggleUpdateNotification()
+        private void ShowUpdateNotification()
         {
             var notification = new UpdateModel((param) => 
             {
@@ -256,7 +255,7 @@ namespace OutlookContactsParser
             this.OpenSettings.Execute(null);
         }
 
-        private void ToggleAutheticationExpiredNotification()
+        private void ShowAuthenticationExpiredNotification()
         {
             var notification = new AuthenticationModel((param) =>
             {
@@ -349,14 +348,14 @@ namespace OutlookContactsParser
 
         #region EventHandlers
 
-        void Events_NotificationAdded(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+        void Collection_Changed(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
         {
             this.UpdateScreenState();
         }
 
         private static void Settings_PropertyChanged(object sender, PropertyChangedEventArgs args)
         {
-            if (!(args.PropertyName != "LicenseKey"))
+            if (args.PropertyName == "LicenseKey")
                 return;
         }
 
@@ -372,12 +371,12 @@ namespace OutlookContactsParser
 
         private void UpdateState_ResultArrived(object sender, EventArg<UpdateChecker.UpdateState> arg)
         {
-            this.ToggleUpdateNotification();
+            this.ShowUpdateNotification();
         }
 
-        private void AutheticationExpired()
+        private void AuthenticationExpired()
         {
-            this.ToggleAutheticationExpiredNotification();
+            this.ShowAuthenticationExpiredNotification();
         }
 
         private FlowDocument UpdateMessageFormat(object param)
@@ -476,9 +475,9 @@ namespace OutlookContactsParser
             });
             // Non-closable notifications get a null Close command, which hides or disables the
             // close button in bindings.
-            Close = !closable ? null : new CommandClass((param) => {
+            Close = closable ? new CommandClass((param) => {
                 Closed = true;
-            });
+            }) : null;
         }
     }
 

@@ -43,13 +43,13 @@ namespace OutlookContactsParser
 
             if (list.Count > 0)
             {   
-                DealDataAMOCRM deal_template = list.Cast<DealDataAMOCRM>().First();
-                decimal ret_val = 0;
+                DealDataAMOCRM firstDeal = list.Cast<DealDataAMOCRM>().First();
+                decimal totalPrice = 0;
                 foreach (var deal in list.Cast<DealDataAMOCRM>())
                 {
-                    ret_val += deal.Price;
+                    totalPrice += deal.Price;
                 }
-                return ret_val.ToString() + " " + deal_template.Currency;
+                return totalPrice.ToString() + " " + firstDeal.Currency;
             } 
             else
             {
@@ -83,12 +83,12 @@ namespace OutlookContactsParser
 
             if (list.Count > 0)
             {   
-                DealDataAMOCRM deal_template = list.Cast<DealDataAMOCRM>().First();
+                DealDataAMOCRM firstDeal = list.Cast<DealDataAMOCRM>().First();
                 foreach (var deal in list.Cast<DealDataAMOCRM>())
                 {   //если валюты различаются - то суммарная стоимость отображаться не должна
                     // Comparing against the first deal is enough, since any deal in another
                     // currency differs from it.
-                    if ((deal.Currency != deal_template.Currency)||(deal.Currency.Length == 0))
+                    if ((deal.Currency != firstDeal.Currency)||(deal.Currency.Length == 0))
                         return "Hidden";
                 }
             } 
@@ -149,7 +149,7 @@ namespace OutlookContactsParser
         public event EventHandler<EventArg<LicenseState>> LicenseStateResultArrived;
         public event EventHandler<EventArg<Bitrix24Authenticator.AuthenticationResult.ResultState>> ConnectionStateResultArrived;
         public event EventHandler<EventArg<UpdateChecker.UpdateState>> UpdateStateResultArrived;
-        public event VoidCallback AutheticationExpired;
+        public event VoidCallback AuthenticationExpired;
 
         private LicenseChecker license_checker;
         private System.Threading.Thread license_thread;
@@ -291,9 +291,9 @@ namespace OutlookContactsParser
             return info;
         }
 
-        public void NotifyAutenticationExpired()
+        public void NotifyAuthenticationExpired()
         {
-            AutheticationExpired?.Invoke();
+            AuthenticationExpired?.Invoke();
         }
 
         /// <summary>

@@ -132,8 +132,7 @@ namespace OutlookContactsParser
             // start value is MinValue.
             if (now > _lastCheckTime)
             {
-                long ticks = now.Ticks - _lastCheckTime.Ticks;
-                TimeSpan time = new TimeSpan(ticks);
+                TimeSpan time = now - _lastCheckTime;
                 if (time.TotalDays >= DayUpdateInterval)
                 {
                     _lastCheckTime = now;

@@ -59,7 +59,7 @@ namespace Bitrix24.Tests
             var client = new OutlookContactsParser.Bitrix24(addIn);
             var expired = new ManualResetEventSlim();
             VoidCallback notice = () => expired.Set();
-            addIn.AutheticationExpired += notice;
+            addIn.AuthenticationExpired += notice;
             try
             {
                 client.Authenticator.load();
@@ -71,7 +71,7 @@ namespace Bitrix24.Tests
             }
             finally
             {
-                addIn.AutheticationExpired -= notice;
+                addIn.AuthenticationExpired -= notice;
                 client.Finish();
             }
         }
