@@ -71,7 +71,6 @@ namespace OutlookContactsParser
 
         private void Ignore_Button_Click(object sender, RoutedEventArgs e)
         {
-            Button senderButton = (Button)sender;
         }
 
         private void UserControl_MouseMove(object sender, MouseEventArgs e)
@@ -106,14 +105,14 @@ namespace OutlookContactsParser
                     {
                         if (baseContact is ContactDataAMOCRMEx)
                         {
-                            ContactDataAMOCRMEx cont = (ContactDataAMOCRMEx)baseContact;
-                            if (cont.Email == email)
+                            ContactDataAMOCRMEx contact = (ContactDataAMOCRMEx)baseContact;
+                            if (contact.Email == email)
                             {
                                 // Passes the matching contact to the task pane's
                                 // HandleClientsFromCache. UpdateLayout then re-measures both tab
                                 // items so the new content appears at once, and the return stops
                                 // the search at the first match.
-                                ThisAddIn.Instance.taskPaneControl.HandleClientsFromCache(cont);
+                                ThisAddIn.Instance.taskPaneControl.HandleClientsFromCache(contact);
                                 tabItemMail.UpdateLayout();
                                 tabItemAttachments.UpdateLayout();
 
@@ -207,7 +206,7 @@ namespace OutlookContactsParser
             {
                 // The Contains check keeps the stored list free of duplicates. StringCollection
                 // compares ordinally, so addresses that differ only in case are both stored.
-                if (Properties.Settings.Default.EmailsToIgnore.Contains(email) == false)
+                if (!Properties.Settings.Default.EmailsToIgnore.Contains(email))
                 {
                     Properties.Settings.Default.EmailsToIgnore.Add(email);
                 }
@@ -416,18 +415,18 @@ namespace OutlookContactsParser
                 PropertyChangedCallback = (obj, e) =>
                 {
                     var control = (RichTextBox)obj;
-                    var docXaml = GetDocumentXaml(control);
+                    var document = GetDocumentXaml(control);
 
                     // Ties the document's PageWidth to the enclosing RichTextBox's ActualWidth, so
                     // text wraps at the control's width. The ancestor lookup resolves once the
                     // next line places the document inside the control.
-                    docXaml.SetBinding(FlowDocument.PageWidthProperty, new Binding()
+                    document.SetBinding(FlowDocument.PageWidthProperty, new Binding()
                     {
                         Path = new PropertyPath(RichTextBox.ActualWidthProperty),
                         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(RichTextBox) }
                     });
 
-                    control.Document = docXaml;
+                    control.Document = document;
 
                 }
             });

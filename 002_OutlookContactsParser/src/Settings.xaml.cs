@@ -53,10 +53,10 @@ namespace OutlookContactsParser
                 //get the window handle
                 IntPtr hwnd = new WindowInteropHelper(this).Handle;
                 //get the source of the window
-                HwndSource mainWindowSrc = HwndSource.FromHwnd(hwnd);
+                HwndSource hwndSource = HwndSource.FromHwnd(hwnd);
                 // A transparent composition background lets the extended glass frame show through
                 // the client area.
-                mainWindowSrc.CompositionTarget.BackgroundColor = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+                hwndSource.CompositionTarget.BackgroundColor = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
 
                 //get the DPI
                 Graphics graphics = Graphics.FromHwnd(hwnd);
@@ -72,7 +72,7 @@ namespace OutlookContactsParser
                 margins.cyTopHeight = Convert.ToInt32(5 * (dpiX / 96));
                 margins.cyBottomHeight = Convert.ToInt32(5 * (dpiX / 96));
                 //apply the margins
-                int result = NonClientRegionAPI.DwmExtendFrameIntoClientArea(mainWindowSrc.Handle, ref margins);
+                NonClientRegionAPI.DwmExtendFrameIntoClientArea(hwndSource.Handle, ref margins);
             }
             catch (System.DllNotFoundException)
             {

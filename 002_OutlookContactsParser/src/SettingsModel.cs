@@ -50,7 +50,7 @@ namespace OutlookContactsParser
                 {
                     // The sender is expected to be the portal TextBox itself, so the command
                     // parameter in the view must pass that control.
-                    var portal = (((TextBox)bitrixPortalBox).Text ?? "").ToString();
+                    var portal = ((TextBox)bitrixPortalBox).Text ?? "";
                     // Trimmed before the emptiness check, so a portal of only spaces counts as
                     // missing.
                     portal = portal.Trim();
@@ -63,7 +63,7 @@ namespace OutlookContactsParser
                 }
             );
 
-            var settings = global::OutlookContactsParser.Properties.Settings.Default;
+            var settings = Settings.Default;
             IsPluginEnabled = settings.IsPluginEnabled;
             BitrixPortal = settings.BitrixPortal;
             LicenseKey = settings.LicenseKey;
@@ -101,7 +101,7 @@ namespace OutlookContactsParser
                 {
                     // The sender is expected to be the code TextBox; an empty or blank code or
                     // portal reports NoData without calling the authenticator.
-                    var code = (((TextBox)bitrixUserCodeBox).Text ?? "").ToString();
+                    var code = ((TextBox)bitrixUserCodeBox).Text ?? "";
                     code = code.Trim();
                     BitrixPortal = BitrixPortal.Trim();
                     if (BitrixPortal.Length == 0 || code.Length == 0)
@@ -128,7 +128,7 @@ namespace OutlookContactsParser
             Finish = new CommandClass(
                 bitrixUserCodeBox =>
                 {
-                    var code = (((TextBox)bitrixUserCodeBox).Text ?? "").ToString();
+                    var code = ((TextBox)bitrixUserCodeBox).Text ?? "";
                     code = code.Trim();
                     BitrixPortal = BitrixPortal.Trim();
                     if (BitrixPortal.Length == 0 || code.Length == 0)

@@ -110,15 +110,14 @@ namespace OutlookContactsParser
 
         private void accordion1_Add(object sender, System.Windows.RoutedEventArgs e)
         {
-            ContactDataAMOCRMNew cur_data = ((AddEventArgs) e).Data;
-            string email = cur_data.Email;
+            ContactDataAMOCRMNew newContact = ((AddEventArgs) e).Data;
 
 
             // Adding a contact takes its addresses off the ignore list, so they show again after
             // the reload.
             if (OutlookContactsParser.Properties.Settings.Default.EmailsToIgnore != null)
             {
-                foreach (string addr in cur_data.emails)
+                foreach (string addr in newContact.emails)
                 {
                     if (OutlookContactsParser.Properties.Settings.Default.EmailsToIgnore.Contains(addr))
                         OutlookContactsParser.Properties.Settings.Default.EmailsToIgnore.Remove(addr);
@@ -127,7 +126,7 @@ namespace OutlookContactsParser
             }
 
             ThisAddIn.Instance.bitrix24_client.AddUser(
-                cur_data.Name, cur_data.Email, cur_data.Job, cur_data.Organization, cur_data.Phone,
+                newContact.Name, newContact.Email, newContact.Job, newContact.Organization, newContact.Phone,
                 () =>
                 {
                     // The AddUser callback may arrive off the UI thread, so the reload is
@@ -167,53 +166,53 @@ namespace OutlookContactsParser
         /// mail and attachment result collections, created once per CRM id and shared by every
         /// contact object with that id.
         /// </summary>
-        private void PreProcessAMOCRMContacts(DispatchedObservableCollection<ContactDataAMOCRMBase> preprocessed)
+        private void PreProcessAMOCRMContacts(DispatchedObservableCollection<ContactDataAMOCRMBase> contacts)
         {
-            uint known = 0;
-            ContactDataAMOCRMNew single_purposeful = null;
-            ContactDataAMOCRMEx single_known = null;
+            uint visibleCount = 0;
+            ContactDataAMOCRMNew lastNewContact = null;
+            ContactDataAMOCRMEx lastKnownContact = null;
 
-            foreach (ContactDataAMOCRMBase contact in preprocessed)
+            foreach (ContactDataAMOCRMBase contact in contacts)
             {
                 if (contact is ContactDataAMOCRMNew)
                 {
                     ContactDataAMOCRMNew new_contact = contact as ContactDataAMOCRMNew;
                     if (new_contact.IsIgnored)
                         continue;
-                    known++;
-                    single_purposeful = new_contact;
+                    visibleCount++;
+                    lastNewContact = new_contact;
                 }
                 else
                     if (contact is ContactDataAMOCRMEx)
                     {
-                        known++;
-                        ContactDataAMOCRMEx e_contact = contact as ContactDataAMOCRMEx;
-                        single_known = contact as ContactDataAMOCRMEx;
+                        visibleCount++;
+                        ContactDataAMOCRMEx knownContact = contact as ContactDataAMOCRMEx;
+                        lastKnownContact = knownContact;
 
-                        if (!mainAddin.searchResults.ContainsKey(e_contact.id))
+                        if (!mainAddin.searchResults.ContainsKey(knownContact.id))
                         { 
-                            mainAddin.searchResults.Add(e_contact.id, new DispatchedObservableCollection<MailReference>());
-                            mainAddin.attachResults.Add(e_contact.id, new DispatchedObservableCollection<AttachmentReference>());
+                            mainAddin.searchResults.Add(knownContact.id, new DispatchedObservableCollection<MailReference>());
+                            mainAddin.attachResults.Add(knownContact.id, new DispatchedObservableCollection<AttachmentReference>());
                         }
-                        e_contact.Attachments = mainAddin.attachResults[e_contact.id];
-                        e_contact.Mails = mainAddin.searchResults[e_contact.id];
+                        knownContact.Attachments = mainAddin.attachResults[knownContact.id];
+                        knownContact.Mails = mainAddin.searchResults[knownContact.id];
                     }
             }
 
-            // With known == 1 exactly one of the two singles was set last, so the one that is not
-            // null is that contact.
-            if (known == 1)
+            // With visibleCount == 1 exactly one of lastNewContact and lastKnownContact was set, so the
+            // one that is not null is that contact.
+            if (visibleCount == 1)
             {
-                if (single_purposeful != null)
-                    single_purposeful.ExpandedByDefault = true;
+                if (lastNewContact != null)
+                    lastNewContact.ExpandedByDefault = true;
                 else
-                    single_known.ExpandedByDefault = true;
+                    lastKnownContact.ExpandedByDefault = true;
                 return;
             }
 
-            if (known > 1)
+            if (visibleCount > 1)
             {
-                foreach (ContactDataAMOCRMBase contact in preprocessed)
+                foreach (ContactDataAMOCRMBase contact in contacts)
                 {
                     if (contact is ContactDataAMOCRMNew)
                     {
@@ -223,9 +222,9 @@ namespace OutlookContactsParser
                     }
                     if (contact is ContactDataAMOCRMEx)
                     {
-                        known++;
-                        ContactDataAMOCRMEx e_contact = contact as ContactDataAMOCRMEx;
-                        e_contact.ExpandedByDefault = false;
+                        visibleCount++;
+                        ContactDataAMOCRMEx knownContact = contact as ContactDataAMOCRMEx;
+                        knownContact.ExpandedByDefault = false;
                     }
                 }
             }
@@ -253,18 +252,18 @@ namespace OutlookContactsParser
                     orderby e.contact.IsIgnored
                     select e.contact);
 
-            int backpos;
+            int lastVisibleIndex;
             foreach (ContactDataAMOCRMEx contact in contacts)
             {
                 // Scans back past trailing ignored new contacts so each known contact is placed
                 // before them. The ignored ones stay at the end of the list.
-                for (backpos = allContacts.Count - 1; backpos >= 0; backpos--)
+                for (lastVisibleIndex = allContacts.Count - 1; lastVisibleIndex >= 0; lastVisibleIndex--)
                 {
-                    if (allContacts[backpos] as ContactDataAMOCRMNew == null || !(allContacts[backpos] as ContactDataAMOCRMNew).IsIgnored)
+                    if (allContacts[lastVisibleIndex] as ContactDataAMOCRMNew == null || !(allContacts[lastVisibleIndex] as ContactDataAMOCRMNew).IsIgnored)
                         break;
                 }
 
-                allContacts.Insert(backpos +1, contact);
+                allContacts.Insert(lastVisibleIndex +1, contact);
             }
 
             PreProcessAMOCRMContacts(allContacts);
@@ -290,21 +289,21 @@ namespace OutlookContactsParser
         {
             try
             {
-                string recipients = "";
-                foreach (string _email in addresses)
+                string filter = "";
+                foreach (string address in addresses)
                 {
-                    if (recipients != "")
-                       recipients += " OR ";
+                    if (filter != "")
+                       filter += " OR ";
 
                     // Doubles single quotes so an address cannot end the quoted LIKE literal in
                     // the DASL filter.
-                    string escaped = (_email ?? "").Replace("'", "''");
-                    recipients += "\"urn:schemas:httpmail:fromemail\" LIKE '%" + escaped + "%' OR ";
-                    recipients += "\"urn:schemas:httpmail:displayto\" LIKE '%" + escaped + "%' OR ";
-                    recipients += "\"urn:schemas:httpmail:displaycc\" LIKE '%" + escaped + "%'";
+                    string escaped = (address ?? "").Replace("'", "''");
+                    filter += "\"urn:schemas:httpmail:fromemail\" LIKE '%" + escaped + "%' OR ";
+                    filter += "\"urn:schemas:httpmail:displayto\" LIKE '%" + escaped + "%' OR ";
+                    filter += "\"urn:schemas:httpmail:displaycc\" LIKE '%" + escaped + "%'";
                 }
 
-                string folderString = "";
+                string scope = "";
                 
                 // The store to search comes from this pane's explorer if it has one, then from the
                 // active explorer's folder, and otherwise from the default store.
@@ -323,14 +322,14 @@ namespace OutlookContactsParser
                         && folder.Name != mainAddin.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderDeletedItems).Name
                         && folder.Name != mainAddin.Application.Session.GetDefaultFolder(OlDefaultFolders.olFolderJunk).Name)
                     {
-                        if (folderString != "")
-                            folderString += ", ";
-                        folderString += "'" + folder.FolderPath.Replace("'", "''") + "'";
+                        if (scope != "")
+                            scope += ", ";
+                        scope += "'" + folder.FolderPath.Replace("'", "''") + "'";
                     }
                 }
                 // The tag "cid=<id>" lets the search-complete handler map results back to the
                 // contact.
-                mainAddin.Application.AdvancedSearch(folderString, recipients, true, "cid=" + id.ToString());
+                mainAddin.Application.AdvancedSearch(scope, filter, true, "cid=" + id.ToString());
             }
             catch (System.Exception)
             {
@@ -350,50 +349,50 @@ namespace OutlookContactsParser
             LoadFromMail(mailItem);
         }
 
-        private void ListBox_MeasureItem(object sender, MeasureItemEventArgs e)
+        private void ComboBox_MeasureItem(object sender, MeasureItemEventArgs e)
         {
-            ComboBox lb = null;
+            ComboBox comboBox = null;
             try
             {
-                lb = (ComboBox)sender;
+                comboBox = (ComboBox)sender;
             }
             catch
             {
                 return;
             }
-            if (lb == null)
+            if (comboBox == null)
                 return;
             // e.Index can be -1 when the combo box is empty, and that case is not guarded here.
-            string text = lb.Items[e.Index].ToString();
-            SizeF sze = e.Graphics.MeasureString(text, lb.Font, lb.DropDownWidth - 4);
-            e.ItemHeight = (int)sze.Height + 2;
-            e.ItemWidth = lb.DropDownWidth;
+            string text = comboBox.Items[e.Index].ToString();
+            SizeF size = e.Graphics.MeasureString(text, comboBox.Font, comboBox.DropDownWidth - 4);
+            e.ItemHeight = (int)size.Height + 2;
+            e.ItemWidth = comboBox.DropDownWidth;
         }
 
-        private void ListBox_DrawItem(object sender, DrawItemEventArgs e)
+        private void ComboBox_DrawItem(object sender, DrawItemEventArgs e)
         {
-            ComboBox lb = null;
+            ComboBox comboBox = null;
             try
             {
-                lb = (ComboBox)sender;
+                comboBox = (ComboBox)sender;
             }
             catch
             {
                 return;
             }
-            if (lb == null)
+            if (comboBox == null)
                 return;
             try
             {
                 if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                 {
                     e.Graphics.FillRectangle(SystemBrushes.Highlight, e.Bounds);
-                    e.Graphics.DrawString(lb.Items[e.Index].ToString(), e.Font, SystemBrushes.HighlightText, e.Bounds);
+                    e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font, SystemBrushes.HighlightText, e.Bounds);
                 }
                 else
                 {
                     e.Graphics.FillRectangle(SystemBrushes.Window, e.Bounds);
-                    e.Graphics.DrawString(lb.Items[e.Index].ToString(), e.Font, SystemBrushes.WindowText, e.Bounds);
+                    e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font, SystemBrushes.WindowText, e.Bounds);
                 }
                 e.DrawFocusRectangle();
             }
@@ -403,23 +402,23 @@ namespace OutlookContactsParser
 
         }
 
-        private void ListBox_Resize(object sender, EventArgs e)
+        private void ComboBox_Resize(object sender, EventArgs e)
         {
-            ComboBox lb = sender as ComboBox;
-            if (lb == null)
+            ComboBox comboBox = sender as ComboBox;
+            if (comboBox == null)
                 return;
-            if (lb.Width > 0)
+            if (comboBox.Width > 0)
             {
-                lb.DropDownWidth = lb.Width;
+                comboBox.DropDownWidth = comboBox.Width;
                 // RefreshItems is non-public, and it is called through reflection so that
                 // owner-drawn item heights are measured again for the new width.
-                MethodInfo mi = lb.GetType().GetMethod("RefreshItems", BindingFlags.NonPublic | BindingFlags.Instance);
-                if (mi != null)
-                    mi.Invoke(lb, null);
-                UpdateDropDownHeight(lb);
+                MethodInfo refreshItems = comboBox.GetType().GetMethod("RefreshItems", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (refreshItems != null)
+                    refreshItems.Invoke(comboBox, null);
+                UpdateDropDownHeight(comboBox);
             }
             else
-                lb.DropDownWidth = 1;
+                comboBox.DropDownWidth = 1;
         }
 
         private void UpdateDropDownHeight(ComboBox comboBox)

@@ -10,8 +10,8 @@ namespace CoreSystem.Collections
     /// <summary>
     /// Диспатчевая реализация ObservableCollection
     /// </summary>
-    public class DispatchedObservableCollection<Titem>
-            : ObservableCollection<Titem>
+    public class DispatchedObservableCollection<TItem>
+            : ObservableCollection<TItem>
     {
         /// <summary>
         /// Handlers are held in DispatchEvent objects, so subscribers are notified through Fire
@@ -23,7 +23,7 @@ namespace CoreSystem.Collections
         public DispatchedObservableCollection()
         {
         }
-        public DispatchedObservableCollection(List<Titem> list)
+        public DispatchedObservableCollection(List<TItem> list)
             : base(list)
         {
         }
@@ -65,7 +65,7 @@ namespace CoreSystem.Collections
         /// Adds all elements without per-item notifications, then raises one Count, one indexer and
         /// one Reset notification, so bound views refresh once for the whole batch.
         /// </summary>
-        public DispatchedObservableCollection<Titem> AddRange(IEnumerable<Titem> elements)
+        public DispatchedObservableCollection<TItem> AddRange(IEnumerable<TItem> elements)
         {
             // Nothing is added if elements is null.
             if ( elements == null)
