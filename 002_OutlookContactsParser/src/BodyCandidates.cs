@@ -162,13 +162,13 @@ namespace OutlookContactsParser
         /// <summary>
         /// Where the profession word that the job was found by starts in the text.
         /// </summary>
-        public int profession;
+        public int professionStart;
 
-        public JobsBodyCandidate(int begin, string job, int profession)
+        public JobsBodyCandidate(int begin, string job, int professionStart)
         {
             this.job = job;
             this.begin = begin;
-            this.profession = profession;
+            this.professionStart = professionStart;
             end = begin + job.Length;
         }
 
@@ -188,7 +188,7 @@ namespace OutlookContactsParser
         {
             if (!JobsCross(position.Item1, position.Item2))
                 return false;
-            if (position.Item1 <= profession)
+            if (position.Item1 <= professionStart)
             {
                 job = job.Substring(Math.Min(position.Item2 - begin, job.Length)).TrimStart(' ', '-');
                 begin = end - job.Length;

@@ -65,22 +65,22 @@ namespace OutlookContactsParser
             if (extension[0] != '.')
                 extension = '.' + extension;
 
-            RegistryKey extKey = Registry.ClassesRoot;
+            RegistryKey classesRoot = Registry.ClassesRoot;
             // The extension key's default value names the ProgID key that holds DefaultIcon or
             // ShellEx.
-            RegistryKey MyFileType = extKey.OpenSubKey(extension);
+            RegistryKey MyFileType = classesRoot.OpenSubKey(extension);
 
             if (MyFileType == null)
                 return null;
 
             MyFileType.GetValueNames();
 
-            object Value = MyFileType.GetValue("");
+            object progId = MyFileType.GetValue("");
 
-            if (Value == null)
+            if (progId == null)
                 return null;
 
-            RegistryKey extension_info = extKey.OpenSubKey(Value.ToString());
+            RegistryKey extension_info = classesRoot.OpenSubKey(progId.ToString());
             if (extension_info == null)
                 return null;
             RegistryKey DefaultIcon = extension_info.OpenSubKey("DefaultIcon");
@@ -137,14 +137,14 @@ namespace OutlookContactsParser
                 if (GUID == "")
                     return null;
                 Guid ClsID = new Guid(GUID);
-                Type TIconHandle = Type.GetTypeFromCLSID(ClsID);
+                Type iconHandlerType = Type.GetTypeFromCLSID(ClsID);
 
-                if (TIconHandle == null)
+                if (iconHandlerType == null)
                     return null;
 
                 // The handler is created as a COM object and must implement IExtractIcon,
                 // otherwise no icon is returned.
-                IExtractIcon iei = Activator.CreateInstance(TIconHandle) as IExtractIcon;
+                IExtractIcon iei = Activator.CreateInstance(iconHandlerType) as IExtractIcon;
 
                 if (iei == null)
                     return null;
@@ -154,7 +154,7 @@ namespace OutlookContactsParser
                 uint Flags = 0;
                 // Buffer size passed here must match the StringBuilder capacity of 500 characters.
                 int hr = iei.GetIconLocation(
-                    (uint)128,
+                    128,
                     sbLocation,//Pre-allocated Location
                     500,//Size of location
                     out Index,//Index
@@ -163,23 +163,22 @@ namespace OutlookContactsParser
                 if (hr != 0)
                     return null;
 
-                IntPtr hSmall = default(IntPtr), hLarge = default(IntPtr);
+                IntPtr hLarge, hSmall;
                 hr = iei.Extract(sbLocation.ToString(),
                         (uint)Index,
-                        out hSmall,
                         out hLarge,
+                        out hSmall,
                         0x00100030);
                 // Any non-zero HRESULT, including S_FALSE, is treated as failure.
                 if (hr != 0)
                     return null;
 
-                // The small handle is preferred here, unlike the static-icon path, which returns
-                // the large one.
-                if (hSmall != IntPtr.Zero)
-                    return Icon.FromHandle(hSmall);
-
+                // The large handle is preferred here, as in the static-icon path.
                 if (hLarge != IntPtr.Zero)
                     return Icon.FromHandle(hLarge);
+
+                if (hSmall != IntPtr.Zero)
+                    return Icon.FromHandle(hSmall);
             }
 
             return null;                

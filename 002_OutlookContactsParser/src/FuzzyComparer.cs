@@ -70,42 +70,42 @@ namespace OutlookContactsParser
 			if (l2.Count == 0 || l1.Count == 0)
 				return false;
 
-			bool[,] b = new bool[l1.Count, l2.Count];
+			bool[,] matches = new bool[l1.Count, l2.Count];
 			int i, j;
 			for (i = 0; i < l1.Count; ++i)
 			{
 				for (j = 0; j < l2.Count; ++j)
-					b[i, j] = WordsAlmostEqual(l1[i], l2[j]);
+					matches[i, j] = WordsAlmostEqual(l1[i], l2[j]);
 			}
-			// c1 counts words of l1 that match anything in l2, and c2 counts the reverse; both
-			// ratios must reach equality_coeff. Example: [red, blue] against [red, blue, green]
-			// gives 2/2 and 2/3 = 0.67, which passes 0.65.
-			int c1 = 0;
+			// matchedInL1 counts words of l1 that match anything in l2, and matchedInL2 counts the
+			// reverse; both ratios must reach equality_coeff. Example: [red, blue] against
+			// [red, blue, green] gives 2/2 and 2/3 = 0.67, which passes 0.65.
+			int matchedInL1 = 0;
 			for (i = 0; i < l1.Count; ++i)
 			{
 				for (j = 0; j < l2.Count; ++j)
 				{
-					if (b[i, j])
+					if (matches[i, j])
 					{ 
-						c1++;
+						matchedInL1++;
 						break;
 					}
 				}
 			}
-			int c2 = 0;
+			int matchedInL2 = 0;
 			for (j = 0; j < l2.Count; ++j)
 			{
 				for (i = 0; i < l1.Count; ++i)
 				{
-					if (b[i, j])
+					if (matches[i, j])
 					{ 
-						c2 ++;
+						matchedInL2 ++;
 						break;
 					}
 				}
 			}
 
-			if (c1 / (double)l1.Count >= equality_coeff && c2 / (double)l2.Count >= equality_coeff)
+			if (matchedInL1 / (double)l1.Count >= equality_coeff && matchedInL2 / (double)l2.Count >= equality_coeff)
 				return true;
 
 			return false;
@@ -124,28 +124,28 @@ namespace OutlookContactsParser
 			if (inner.Count == 0)
 				return false;
 
-			bool[,] b = new bool[inner.Count, parent.Count];
+			bool[,] matches = new bool[inner.Count, parent.Count];
 			int i, j;
 			for (i = 0; i < inner.Count; ++i)
 			{
 				for (j = 0; j < parent.Count; ++j)
-					b[i, j] = WordsAlmostEqual(inner[i], parent[j]);
+					matches[i, j] = WordsAlmostEqual(inner[i], parent[j]);
 			}
-			int c1 = 0;
+			int matchedInner = 0;
 			for (i = 0; i < inner.Count; ++i)
 			{
 				for (j = 0; j < parent.Count; ++j)
 				{
-					if (b[i, j])
+					if (matches[i, j])
 					{
-						c1++;
+						matchedInner++;
 						break;
 					}
 				}
 			}
 
 			// Only inner's coverage is checked, so extra words in parent do not matter.
-			if (c1 / (double)inner.Count >= equality_coeff)
+			if (matchedInner / (double)inner.Count >= equality_coeff)
 				return true;
 
 			return false;

@@ -28,8 +28,7 @@ namespace OutlookContactsParser
 			// Each element must be a JObject; any other token kind makes the cast throw.
 			foreach (JObject contact in contacts)
 			{
-				var lr = new ContactDataAMOCRM(contact);
-				rv.Add(lr);
+				rv.Add(new ContactDataAMOCRM(contact));
 			}
 
 			// The callback runs once, synchronously, even when the array is empty.

@@ -115,17 +115,17 @@ namespace OutlookContactsParser
             
             // These spans mark URLs, ICQ numbers and year-plus-time stamps. Digits wholly inside
             // one are not phones.
-            List<Regex> phoneJunctionDetection = new List<Regex>();
-            phoneJunctionDetection.Add(new Regex("[a-zA-Z]+://([a-zA-Z0-9-]+\\.)+[a-zA-Z]+(/\\w+)*"));
-            phoneJunctionDetection.Add(new Regex("ICQ *:? *[0-9- ]+", RegexOptions.IgnoreCase));
-            phoneJunctionDetection.Add(new Regex("[ -]*20\\d\\d +[12]?\\d:\\d\\d([ :]|$)"));
+            List<Regex> nonPhonePatterns = new List<Regex>();
+            nonPhonePatterns.Add(new Regex("[a-zA-Z]+://([a-zA-Z0-9-]+\\.)+[a-zA-Z]+(/\\w+)*"));
+            nonPhonePatterns.Add(new Regex("ICQ *:? *[0-9- ]+", RegexOptions.IgnoreCase));
+            nonPhonePatterns.Add(new Regex("[ -]*20\\d\\d +[12]?\\d:\\d\\d([ :]|$)"));
 
-            LocationList phoneJunction = new LocationList();
-            foreach (Regex regexp in phoneJunctionDetection)
+            LocationList nonPhoneSpans = new LocationList();
+            foreach (Regex regexp in nonPhonePatterns)
             {
                 foreach (Match match in  regexp.Matches(Body) )
                 {
-                    phoneJunction.Add(match.Index,match.Index + match.Length );
+                    nonPhoneSpans.Add(match.Index,match.Index + match.Length );
                 }
             }
 
@@ -134,18 +134,18 @@ namespace OutlookContactsParser
             {
                 foreach (Match match in regexp.Matches(Body))
                 {
-                    bool phoneJunctionFlag = false;
-                    foreach (Tuple<int, int> positions in phoneJunction.locations)
+                    bool insideNonPhoneSpan = false;
+                    foreach (Tuple<int, int> span in nonPhoneSpans.locations)
                     {
                         // A phone is skipped only when it lies fully inside a span. Partial
                         // overlap still counts.
-                        if (match.Groups[1].Index >= positions.Item1 && match.Groups[1].Index + match.Groups[1].Length <= positions.Item2)    
+                        if (match.Groups[1].Index >= span.Item1 && match.Groups[1].Index + match.Groups[1].Length <= span.Item2)    
                         {
-                            phoneJunctionFlag = true;
+                            insideNonPhoneSpan = true;
                             break;
                         }
                     }
-                    if (phoneJunctionFlag)
+                    if (insideNonPhoneSpan)
                     {
                         continue;
                     }
@@ -168,32 +168,32 @@ namespace OutlookContactsParser
             // not already inside the long form are moved over, and the short form is removed.
             foreach (string phonenumber in phoneNumbersInEntire)
             {
-                bool hideOther = false;
+                bool isSuffixOfLonger = false;
                 foreach (string otherphonenumber in phoneNumbersInEntire)
                 {
                     // The ContainsKey check skips longer numbers that an earlier pass has already
                     // removed.
                     if (phonenumber != otherphonenumber && otherphonenumber.EndsWith(phonenumber) && phones.ContainsKey(otherphonenumber))
                     {
-                        hideOther = true;
-                        foreach (Tuple<int, int> positions in phones[phonenumber].positions)
+                        isSuffixOfLonger = true;
+                        foreach (Tuple<int, int> span in phones[phonenumber].positions)
                         {
-                            bool okey = false;
+                            bool alreadyCovered = false;
                             foreach (Tuple<int, int> otherPositions in phones[otherphonenumber].positions)
                             {
-                                if ((positions.Item1 >= otherPositions.Item1) && (positions.Item2 <= otherPositions.Item2))
+                                if ((span.Item1 >= otherPositions.Item1) && (span.Item2 <= otherPositions.Item2))
                                 {
-                                    okey = true;
+                                    alreadyCovered = true;
                                 }
                             }
-                            if (!okey)
+                            if (!alreadyCovered)
                             {
-                                phones[otherphonenumber].positions.Add(positions.Item1, positions.Item2);
+                                phones[otherphonenumber].positions.Add(span.Item1, span.Item2);
                             }
                         }
                     }
                 }
-                if (hideOther)
+                if (isSuffixOfLonger)
                 {
                     phones.Remove(phonenumber);
                 }
@@ -204,58 +204,58 @@ namespace OutlookContactsParser
             //extracting names
             string regexpname = "([][!\"#$%&'()*+,./:;<=>?@\\^`{|}~\\\\\n])| ";
             names = new NameBodyCandidatesList();
-            int counterSymbols=0;
-            int counterSymbolsPrev=0;
-            string[] buf = Regex.Split(Body, regexpname);
-            for (int i = 0; i < buf.Length; i++)
+            int tokenOffset=0;
+            int prevTokenOffset=0;
+            string[] tokens = Regex.Split(Body, regexpname);
+            for (int i = 0; i < tokens.Length; i++)
             {
-                counterSymbolsPrev = counterSymbols;
+                prevTokenOffset = tokenOffset;
                 // Searching from the previous position keeps offsets in text order even when a
-                // token repeats. counterSymbolsPrev keeps the offset of the token to the left for
+                // token repeats. prevTokenOffset keeps the offset of the token to the left for
                 // a left-joined name.
-                counterSymbols = Body.IndexOf(buf[i],counterSymbols);
+                tokenOffset = Body.IndexOf(tokens[i],tokenOffset);
  
-                if (NamesDictionary.isName(buf[i], 0))
+                if (NamesDictionary.isName(tokens[i], 0))
                 {
                     //searching for "Something Pol" condition`
-                    bool leftRightJunction = false;
+                    bool surnameFound = false;
                     
 
-                    int increaseFlag = 0;
+                    int patronymicOffset = 0;
                     // A patronymic right after the first name is kept as the middle part. The
                     // surname is then looked for one token further on.
-                    if ((i < buf.Length - 1) && (NamesDictionary.isParentName(buf[i + 1]) == true))
+                    if ((i < tokens.Length - 1) && (NamesDictionary.isParentName(tokens[i + 1])))
                     {
-                        increaseFlag = 1;
+                        patronymicOffset = 1;
                     }
 
                     //searching for left junction
                     if (i > 0)
                     {
-                        string leftCond = buf[i - 1];
+                        string leftCond = tokens[i - 1];
                         // A neighbour counts as a surname when it starts with an uppercase letter
                         // followed by a lowercase one. Both sides may match, which adds two
                         // candidates.
                         if ((leftCond.Length >= 2) && (Char.IsUpper(leftCond[0])) && (Char.IsLower(leftCond[1])))
                         {
-                            leftRightJunction = true;
-                            names.Add(buf[i], buf[i - 1], (increaseFlag == 1) ? buf[i + 1] : "", counterSymbolsPrev);
+                            surnameFound = true;
+                            names.Add(tokens[i], tokens[i - 1], (patronymicOffset == 1) ? tokens[i + 1] : "", prevTokenOffset);
                         }
                     }
 
-                    if (i < buf.Length - 1 - increaseFlag)
+                    if (i < tokens.Length - 1 - patronymicOffset)
                     {
-                        string rightCond = buf[i + 1 + increaseFlag];
+                        string rightCond = tokens[i + 1 + patronymicOffset];
                         if ((rightCond.Length >= 2) && (Char.IsUpper(rightCond[0])) && (Char.IsLower(rightCond[1])))
                         {
-                            leftRightJunction = true;
-                            names.Add(buf[i], rightCond, (increaseFlag == 1) ? buf[i + 1] : "", counterSymbols);
+                            surnameFound = true;
+                            names.Add(tokens[i], rightCond, (patronymicOffset == 1) ? tokens[i + 1] : "", tokenOffset);
                         }
                     }
 
-                    if (!leftRightJunction)
+                    if (!surnameFound)
                     {
-                        names.Add(buf[i], "", (increaseFlag == 1) ? buf[i + 1] : "", counterSymbols);
+                        names.Add(tokens[i], "", (patronymicOffset == 1) ? tokens[i + 1] : "", tokenOffset);
                     }
                 }
 
@@ -272,35 +272,35 @@ namespace OutlookContactsParser
             // This is the same pattern as for names, with the hyphen added. A hyphenated word is
             // split, so its parts are checked one by one.
             string regexpjob = "([][!\"#$%&'()*+,./:;<=>?@\\^`{|}~\\\\\\n-])| ";
-            string[] bufJobsNames = Regex.Split(Body, regexpjob);
-            counterSymbols = 0;
-            for (int i = 0; i < bufJobsNames.Length; i++)
+            string[] jobTokens = Regex.Split(Body, regexpjob);
+            tokenOffset = 0;
+            for (int i = 0; i < jobTokens.Length; i++)
             {
-                counterSymbols = Body.IndexOf(bufJobsNames[i], counterSymbols);
+                tokenOffset = Body.IndexOf(jobTokens[i], tokenOffset);
                 // Professions must be sorted case-insensitively for this. An exact hit gives an
                 // index of zero or more, so its complement is negative. A miss gives the
                 // complement of the insertion point, so profIndx - 1 is the entry just before the
                 // word, which may be a prefix of it.
-                int profIndx = ~NamesDictionary.Professions.BinarySearch(bufJobsNames[i],new CaseInsensitiveComparer());
+                int profIndx = ~NamesDictionary.Professions.BinarySearch(jobTokens[i],new CaseInsensitiveComparer());
                 string profstring = (profIndx > 0) ? NamesDictionary.Professions[profIndx - 1] : null;
                 // A miss still counts when the preceding profession is a prefix of the word and
                 // the word either ends there or continues with a hyphen, as in a profession
                 // followed by "-something".
-                if ((profIndx < 0) || (profIndx > 0 && bufJobsNames[i].StartsWith(profstring, StringComparison.CurrentCultureIgnoreCase) && (bufJobsNames[i].Length == profstring.Length || bufJobsNames[i][profstring.Length] == '-')))
+                if ((profIndx < 0) || (profIndx > 0 && jobTokens[i].StartsWith(profstring, StringComparison.CurrentCultureIgnoreCase) && (jobTokens[i].Length == profstring.Length || jobTokens[i][profstring.Length] == '-')))
                 {
                     // Look back at most 100 characters. The text is reversed so the anchored regex
                     // can collect words that run leftwards from the profession.
-                    int leftindx = (counterSymbols > 100) ? counterSymbols - 100 : 0;
-                    string addstring = new string(Body.Substring(leftindx, counterSymbols - leftindx).Reverse().ToArray());
+                    int leftindx = (tokenOffset > 100) ? tokenOffset - 100 : 0;
+                    string addstring = new string(Body.Substring(leftindx, tokenOffset - leftindx).Reverse().ToArray());
                     // The match is reversed back to reading order. Only words of two or more
                     // characters joined by spaces or hyphens are kept.
                     addstring = new string(Regex.Match(addstring, "^([ \\-]+\\w\\w+)*").Value.Reverse().ToArray());
                     // The candidate starts where the collected left-hand words begin, not where
                     // the profession word begins.
-                    leftindx = counterSymbols - addstring.Length;
-                    addstring = addstring + Regex.Match(Body.Substring(counterSymbols), @"^\w+([ \-]*\w+)*").Value;
+                    leftindx = tokenOffset - addstring.Length;
+                    addstring = addstring + Regex.Match(Body.Substring(tokenOffset), @"^\w+([ \-]*\w+)*").Value;
 
-                    jobs.Add(new JobsBodyCandidate(leftindx, addstring, counterSymbols));
+                    jobs.Add(new JobsBodyCandidate(leftindx, addstring, tokenOffset));
                 }
             }
 
@@ -312,8 +312,8 @@ namespace OutlookContactsParser
                 foreach (Match orgprefixmatch in Regex.Matches(Body, orgprefix,RegexOptions.IgnoreCase))
                 {
                     //if capital
-                    bool corrcase = Char.IsUpper(orgprefix[orgprefix.Length - 3]) || Regex.Match(Body.Substring(orgprefixmatch.Index, Body.Length - orgprefixmatch.Index), "^\\w+[ \"«':“]+[А-Я0-9A-Z]").Success;
-                    if (corrcase)
+                    bool isCapitalized = Char.IsUpper(orgprefix[orgprefix.Length - 3]) || Regex.Match(Body.Substring(orgprefixmatch.Index, Body.Length - orgprefixmatch.Index), "^\\w+[ \"«':“]+[А-Я0-9A-Z]").Success;
+                    if (isCapitalized)
                     {
                         int leftindx = (orgprefixmatch.Index > 100) ? orgprefixmatch.Index - 100 : 0;
                         string addstring = new string(Body.Substring(leftindx, orgprefixmatch.Index - leftindx).Reverse().ToArray());
@@ -561,22 +561,22 @@ namespace OutlookContactsParser
                     if (NamesDictionary.isName(SenderNameWords[i], 0))
                     {
                         //searching for "Something Pol" condition`
-                        int increaseFlag = 0;
-                        if ((i < SenderNameWords.Count - 1) && (NamesDictionary.isParentName(SenderNameWords[i + 1]) == true))
+                        int patronymicOffset = 0;
+                        if ((i < SenderNameWords.Count - 1) && (NamesDictionary.isParentName(SenderNameWords[i + 1])))
                         {
-                            increaseFlag = 1;
+                            patronymicOffset = 1;
                         }
                         //searching for right junction
-                        if (i < SenderNameWords.Count - 1 - increaseFlag)
+                        if (i < SenderNameWords.Count - 1 - patronymicOffset)
                         {
-                            string rightCond = SenderNameWords[i + 1 + increaseFlag];
+                            string rightCond = SenderNameWords[i + 1 + patronymicOffset];
                             if ((rightCond.Length >= 2) && (Char.IsUpper(rightCond[0])) && (Char.IsLower(rightCond[1])))
                             {
                                 // A name found in the display name gets +1000, and its words are
                                 // removed. The rest of the display name is then matched against
                                 // organizations and jobs.
-                                names.Add(SenderNameWords[i], SenderNameWords[i + 1 + increaseFlag], (increaseFlag == 0) ? "" : SenderNameWords[i + increaseFlag]).score += 1000;
-                                SenderNameWords.RemoveRange(i, 2 + increaseFlag);
+                                names.Add(SenderNameWords[i], SenderNameWords[i + 1 + patronymicOffset], (patronymicOffset == 0) ? "" : SenderNameWords[i + patronymicOffset]).score += 1000;
+                                SenderNameWords.RemoveRange(i, 2 + patronymicOffset);
                                 SenderNameForParse = string.Join(" ", SenderNameWords);
                                 IsFound = true;
                                 break;
@@ -588,8 +588,8 @@ namespace OutlookContactsParser
                             string leftCond = SenderNameWords[i - 1];
                             if ((leftCond.Length >= 2) && (Char.IsUpper(leftCond[0])) && (Char.IsLower(leftCond[1])))
                             {
-                                names.Add(SenderNameWords[i], SenderNameWords[i - 1], (increaseFlag == 0) ? "" : SenderNameWords[i + increaseFlag]).score += 1000;
-                                SenderNameWords.RemoveRange(i - 1, 2 + increaseFlag);
+                                names.Add(SenderNameWords[i], SenderNameWords[i - 1], (patronymicOffset == 0) ? "" : SenderNameWords[i + patronymicOffset]).score += 1000;
+                                SenderNameWords.RemoveRange(i - 1, 2 + patronymicOffset);
                                 SenderNameForParse = string.Join(" ", SenderNameWords);
                                 IsFound = true;
                                 break;
@@ -598,8 +598,8 @@ namespace OutlookContactsParser
 
                         // A first name with no surname beside it is still taken. The loop stops at
                         // the first name found.
-                        names.Add(SenderNameWords[i], "", (increaseFlag == 1) ? SenderNameWords[i + 1] : "").score += 1000;
-                        SenderNameWords.RemoveRange(i, 1 + increaseFlag);
+                        names.Add(SenderNameWords[i], "", (patronymicOffset == 1) ? SenderNameWords[i + 1] : "").score += 1000;
+                        SenderNameWords.RemoveRange(i, 1 + patronymicOffset);
                         SenderNameForParse = string.Join(" ", SenderNameWords);
                         IsFound = true;
                         break;
@@ -619,12 +619,12 @@ namespace OutlookContactsParser
                     }
                 }
 
-                foreach (JobsBodyCandidate jobHypWord in jobs)
+                foreach (JobsBodyCandidate jobHyp in jobs)
                 {
-                    List<string> JobHypWords = FuzzyComparer.SplitToAlphaNumericalStrings(jobHypWord.job);
+                    List<string> JobHypWords = FuzzyComparer.SplitToAlphaNumericalStrings(jobHyp.job);
                     if (FuzzyComparer.WordsListAlmostEqual(SenderNameWordsfuzzy, JobHypWords, 0.65) || FuzzyComparer.WordsListInOther(SenderNameWordsfuzzy, JobHypWords, 0.8))
                     {
-                        jobHypWord.score += 1000;
+                        jobHyp.score += 1000;
                         IsFound = true;
                         break;
                     }
@@ -632,7 +632,7 @@ namespace OutlookContactsParser
 
                 // If nothing in the display name is recognised, the whole of it is kept as a weak
                 // name candidate with +100.
-                if (IsFound == false)
+                if (!IsFound)
                 {
                     names.Add(SenderNameForParse, "", "").score += 100;
                 }
@@ -750,8 +750,8 @@ namespace OutlookContactsParser
                 // Only Latin and Cyrillic letters, digits, spaces and hyphens are kept.
                 Regex regexDel = new Regex("[^a-zA-Zа-яА-Я0-9 -]");
                 string Cleaned = regexDel.Replace(FromToEntry[email], "");
-                string[] names = Cleaned.Split(new char[] { ' ' });
-                if (names.Length > 0 && NamesDictionary.isName(names[0], 0))
+                string[] words = Cleaned.Split(new char[] { ' ' });
+                if (words.Length > 0 && NamesDictionary.isName(words[0], 0))
                 {
                     contact.Name = Cleaned;
                 }

@@ -94,10 +94,10 @@ namespace OutlookContactsParser
         public static bool IsSameWeek(DateTime date1, DateTime date2)
         {
             int weekday_number;
-            DateTime tense_date = date1.ToLocalTime();
+            DateTime localDate1 = date1.ToLocalTime();
             // Converts DayOfWeek to a Monday-based index, so Sunday is 6 and Monday is 0.
             weekday_number =
-                (int)tense_date.DayOfWeek == 0 ?
+                localDate1.DayOfWeek == DayOfWeek.Sunday ?
                 6 : (int)date1.ToLocalTime().DayOfWeek - 1;
             int span_days = (date1.ToLocalTime().Date - date2.ToLocalTime().Date).Days;
             // True when date2 is on or before date1's day, but no earlier than that week's Monday.
