@@ -12,7 +12,7 @@ namespace OutlookContactsParser
             DependencyProperty.RegisterAttached("Pass", typeof(string), typeof(PasswordBoxBehaviours), new FrameworkPropertyMetadata()
             {
                 BindsTwoWayByDefault = true,
-                PropertyChangedCallback = (PropertyChangedCallback)((obj, e) =>
+                PropertyChangedCallback = (obj, e) =>
                 {
                     // The cast is unconditional, so attaching Pass to any element other than a
                     // PasswordBox throws InvalidCastException.
@@ -21,7 +21,7 @@ namespace OutlookContactsParser
                     // Setting Password raises PasswordChanged rather than a change of Pass, so
                     // this callback does not call itself again.
                     passwordBox.Password = pass;
-                })
+                }
             });
 
         public static string GetPass(DependencyObject obj)

@@ -18,10 +18,10 @@ namespace OutlookContactsParser
             DependencyProperty.RegisterAttached("DocumentXaml", typeof(FlowDocument), typeof(RichTextBoxBehaviours), new FrameworkPropertyMetadata()
             {
                 BindsTwoWayByDefault = true,
-                PropertyChangedCallback = (PropertyChangedCallback)((obj, e) =>
+                PropertyChangedCallback = (obj, e) =>
                 {
-                    var textBox = (RichTextBox)obj;
-                    var doc = GetDocumentXaml(textBox);
+                    var richTextBox = (RichTextBox)obj;
+                    var doc = GetDocumentXaml(richTextBox);
                     // Setting the value to null makes this call throw, so the property must always
                     // hold a document. The FindAncestor binding resolves only once the document
                     // has the RichTextBox as an ancestor, which the next line sets up.
@@ -30,8 +30,8 @@ namespace OutlookContactsParser
                         Path = new PropertyPath(FrameworkElement.ActualWidthProperty),
                         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(System.Windows.Controls.RichTextBox), }
                     });
-                    textBox.Document = doc;
-                })
+                    richTextBox.Document = doc;
+                }
             });
 
         public static FlowDocument GetDocumentXaml(DependencyObject obj)

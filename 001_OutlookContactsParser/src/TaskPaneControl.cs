@@ -211,9 +211,9 @@ namespace OutlookContactsParser
 										detailedData.Attachments = mainAddin.attachResults[detailedData.id];
 
 										mainAddin.amocrm_client.GetDealsStringByLeadsId(data.linked_leads_id,
-											(dealsXML, usersXML, deals_statuses) =>
+											(leads, users, statuses) =>
 											{
-												detailedData.ParseDeals(dealsXML, usersXML, deals_statuses);
+												detailedData.ParseDeals(leads, users, statuses);
 
 												mainAddin.amocrm_client.GetTasksAssociatedToDeals(detailedData);
 												
@@ -302,75 +302,75 @@ namespace OutlookContactsParser
             //Загружаем данные из письма
 		    LoadFromMail(mailItem, false);
 		}
-        private void ListBox_MeasureItem(object sender, MeasureItemEventArgs e)
+        private void ComboBox_MeasureItem(object sender, MeasureItemEventArgs e)
         {
-            ComboBox Control = null;
+            ComboBox comboBox = null;
             try
             {
-                Control = (ComboBox)sender;
+                comboBox = (ComboBox)sender;
             }
             catch
             {
                 return;
             }
-            if (Control == null) return;
+            if (comboBox == null) return;
 
-            string newValue = Control.Items[e.Index].ToString();
-            SizeF sMeasureStr = e.Graphics.MeasureString(newValue, Control.Font, Control.DropDownWidth - 4);
+            string newValue = comboBox.Items[e.Index].ToString();
+            SizeF sMeasureStr = e.Graphics.MeasureString(newValue, comboBox.Font, comboBox.DropDownWidth - 4);
 
             // Items are measured wrapped to the drop-down width minus 4, with 2px of padding added
             // to the height.
             e.ItemHeight = (int)sMeasureStr.Height + 2;
-            e.ItemWidth = Control.DropDownWidth;
+            e.ItemWidth = comboBox.DropDownWidth;
         }
 
-        private void ListBox_DrawItem(object sender, DrawItemEventArgs e)
+        private void ComboBox_DrawItem(object sender, DrawItemEventArgs e)
         {
-            ComboBox Control = null;
+            ComboBox comboBox = null;
             try
             {
-                Control = (ComboBox)sender;
+                comboBox = (ComboBox)sender;
             }
             catch { return; }
 
-            if (Control == null) return;
+            if (comboBox == null) return;
 
             try
             {
                 if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                 {
                     e.Graphics.FillRectangle(SystemBrushes.Highlight, e.Bounds);
-                    e.Graphics.DrawString(Control.Items[e.Index].ToString(), e.Font, SystemBrushes.HighlightText,
+                    e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font, SystemBrushes.HighlightText,
                                           e.Bounds);
                 }
                 else
                 {
                     e.Graphics.FillRectangle(SystemBrushes.Window, e.Bounds);
-                    e.Graphics.DrawString(Control.Items[e.Index].ToString(), e.Font, SystemBrushes.WindowText,
+                    e.Graphics.DrawString(comboBox.Items[e.Index].ToString(), e.Font, SystemBrushes.WindowText,
                                           e.Bounds);
                 }
                 e.DrawFocusRectangle();
             }
             catch { }
         }
-        private void ListBox_Resize(object sender, EventArgs e)
+        private void ComboBox_Resize(object sender, EventArgs e)
         {
-            ComboBox Control = sender as ComboBox;
-            if (Control == null) return;
+            ComboBox comboBox = sender as ComboBox;
+            if (comboBox == null) return;
 
-            if (Control.Width > 0)
+            if (comboBox.Width > 0)
             {
-                Control.DropDownWidth = Control.Width;
+                comboBox.DropDownWidth = comboBox.Width;
                 // The non-public RefreshItems is invoked through reflection so items are
                 // remeasured at the new width; if the method is not found the step is skipped.
-                MethodInfo mi = Control.GetType().GetMethod("RefreshItems", BindingFlags.Instance | BindingFlags.NonPublic);
-                if (mi != null)
-                    mi.Invoke(Control, null);
+                MethodInfo refreshItems = comboBox.GetType().GetMethod("RefreshItems", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (refreshItems != null)
+                    refreshItems.Invoke(comboBox, null);
 
-                UpdateDropDownHeight(Control);
+                UpdateDropDownHeight(comboBox);
             }
             else
-                Control.DropDownWidth = 1;
+                comboBox.DropDownWidth = 1;
         }
 
 
@@ -513,8 +513,8 @@ namespace OutlookContactsParser
 						int i = preprocessed.Count - 1;
 						for (; i >= 0; i--)
 						{
-							var ignored = preprocessed[i] as ContactDataAMOCRMNew;
-							if (ignored == null || !ignored.IsIgnored)
+							var suggestion = preprocessed[i] as ContactDataAMOCRMNew;
+							if (suggestion == null || !suggestion.IsIgnored)
 								break;
 						}
 						preprocessed.Insert(i + 1, contact);
@@ -615,9 +615,9 @@ namespace OutlookContactsParser
 			try
 			{
 				string search = "";
-				foreach (string s in addresses)
+				foreach (string address in addresses)
 				{
-					string escaped = s.Replace("'", "''");
+					string escaped = address.Replace("'", "''");
 					if (search != "")
 						search += " OR ";
 					// Same query shape as in SetClientDescription: three LIKE terms per address,

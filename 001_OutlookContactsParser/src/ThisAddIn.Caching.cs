@@ -138,7 +138,7 @@ namespace OutlookContactsParser
                             target.CopyExWithoutDeals(detailedData);
                         }
 
-                        main.amocrm_client.GetDealsStringByLeadsId(detailedData.linked_leads_id, (JArray dealsXML, Dictionary<int, string> usersXML, Dictionary<int, string> deals_statuses) =>
+                        main.amocrm_client.GetDealsStringByLeadsId(detailedData.linked_leads_id, (JArray leads, Dictionary<int, string> users, Dictionary<int, string> statuses) =>
                         {
                             lock (IdToClients)
                             {
@@ -155,7 +155,7 @@ namespace OutlookContactsParser
                             // appending duplicates. Tasks are fetched only when at least one deal
                             // exists.
                             target.Deals.Clear();
-                            target.ParseDeals(dealsXML, usersXML, deals_statuses);
+                            target.ParseDeals(leads, users, statuses);
                             if (target.Deals.Count > 0)
                             {
                                 main.amocrm_client.GetTasksAssociatedToDeals(target);
@@ -214,7 +214,7 @@ namespace OutlookContactsParser
 
             // A single continuation serves both paths. text is the CRM reply, or null when every
             // email was answered from the cache.
-            TextCallback TempCallBack = new TextCallback((string text) =>
+            TextCallback onContactsReply = new TextCallback((string text) =>
             {
                 if (text != null)
                 {
@@ -222,26 +222,26 @@ namespace OutlookContactsParser
                         main.amocrm_client.phones_types,
                         (ContactDataAMOCRM[] contacts) =>
                         {
-                            foreach (ContactDataAMOCRM cliTemp in contacts)
+                            foreach (ContactDataAMOCRM contact in contacts)
                             {
-                                IdToReturn.Add(cliTemp.id);
-                                ContactDataAMOCRMEx cliData = null;
+                                IdToReturn.Add(contact.id);
+                                ContactDataAMOCRMEx cached = null;
                                 lock (IdToClients)
                                 {
-                                    if (!IdToClients.ContainsKey(cliTemp.id))
+                                    if (!IdToClients.ContainsKey(contact.id))
                                     {
                                         // A new contact is cached with its basic fields only, and
                                         // the worker fills in detail and deals later.
-                                        IdToClients.Add(cliTemp.id, new ContactDataAMOCRMEx(cliTemp));
+                                        IdToClients.Add(contact.id, new ContactDataAMOCRMEx(contact));
                                     }
                                     else
                                     {
-                                        cliData = IdToClients[cliTemp.id];
+                                        cached = IdToClients[contact.id];
                                     }
                                 }
-                                if (cliData != null)
+                                if (cached != null)
                                 {
-                                    cliData.CopyBase(cliTemp);
+                                    cached.CopyBase(contact);
                                 }
                             }
 
@@ -268,17 +268,17 @@ namespace OutlookContactsParser
                                 // Every address a contact carries is indexed, not only the
                                 // requested ones, so lookups of its other addresses also hit the
                                 // cache.
-                                foreach (ContactDataAMOCRM cliTemp in contacts)
+                                foreach (ContactDataAMOCRM contact in contacts)
                                 {
-                                    foreach (string email in cliTemp.emails)
+                                    foreach (string email in contact.emails)
                                     {
                                         if (!EmailToId.ContainsKey(email))
                                         {
                                             EmailToId.Add(email, new List<int>());
                                         }
-                                        if (!EmailToId[email].Contains(cliTemp.id))
+                                        if (!EmailToId[email].Contains(contact.id))
                                         {
-                                            EmailToId[email].Add(cliTemp.id);
+                                            EmailToId[email].Add(contact.id);
                                         }
                                         EmailToDate[email] = time;
                                     }
@@ -288,14 +288,14 @@ namespace OutlookContactsParser
                         main.amocrm_client);
                 }
 
-                DateTime TempCacheTime = DateTime.UtcNow;
+                DateTime now = DateTime.UtcNow;
                 lock (IdToDate)
                 {
                     // Ids with missing detail, or detail over an hour old, go to the slow queue.
                     // The answer below does not wait for them.
                     foreach (int id in IdToReturn)
                     {
-                        if (!IdToDate.ContainsKey(id) || (IdToDate[id] + SlowRequestExpired) <= TempCacheTime)
+                        if (!IdToDate.ContainsKey(id) || (IdToDate[id] + SlowRequestExpired) <= now)
                         {
                             if (!SlowRequestWaiting.Contains(id))
                             {
@@ -304,7 +304,7 @@ namespace OutlookContactsParser
                         }
                     }
                 }
-                ContactDataAMOCRMEx[] TempResult = new ContactDataAMOCRMEx[IdToReturn.Count];
+                ContactDataAMOCRMEx[] result = new ContactDataAMOCRMEx[IdToReturn.Count];
                 lock (IdToClients)
                 {
                     int k = 0;
@@ -312,22 +312,22 @@ namespace OutlookContactsParser
                     {
                         // Ids reach EmailToId only after their contact has been cached, so every
                         // lookup here finds an entry.
-                        TempResult[k++] = IdToClients[id];
+                        result[k++] = IdToClients[id];
                     }
                 }
                 // Results come in HashSet enumeration order, not in the order of emails.
-                callback(TempResult, emails, cache_request_key);
+                callback(result, emails, cache_request_key);
             });
 
             if (EmailsToGet.Count > 0)
             {
-                main.amocrm_client.GetClientStringByEmails(EmailsToGet, TempCallBack);
+                main.amocrm_client.GetClientStringByEmails(EmailsToGet, onContactsReply);
             }
             else
             {
                 // When every email is fresh, the continuation runs at once on the caller's thread
                 // with a null reply.
-                TempCallBack(null);
+                onContactsReply(null);
             }
         }
 

@@ -32,7 +32,7 @@ namespace OutlookContactsParser
             var doc = XElement.Parse(serverResponse);
             var contacts = doc.Element("contacts");
 
-            XElement ns = new XElement("contacts");
+            XElement result = new XElement("contacts");
 
             // A contact with several matching email values is added once per match, so duplicates
             // are possible here. UnionContactsList can remove them by id.
@@ -44,12 +44,12 @@ namespace OutlookContactsParser
                     // Comparison is case-insensitive through ToLower under the current culture.
                     if (m.Value.ToLower() == email.ToLower())
                     {
-                        ns.Add(contact);
+                        result.Add(contact);
                     }
                 }
             }
 
-            return ns.ToString();
+            return result.ToString();
         }
 
 
@@ -59,7 +59,7 @@ namespace OutlookContactsParser
         /// </summary>
         public static string UnionContactsList(string s1, string s2)
         {
-            XElement ns = new XElement("contacts");
+            XElement result = new XElement("contacts");
 
             HashSet<string> idset = new HashSet<string>();
 
@@ -72,7 +72,7 @@ namespace OutlookContactsParser
                     if (id != "" && !idset.Contains(id))
                     {
                         idset.Add(id);
-                        ns.Add(contact);
+                        result.Add(contact);
                     }
                 }
             }
@@ -86,18 +86,18 @@ namespace OutlookContactsParser
                     if (id != "" && !idset.Contains(id))
                     {
                         idset.Add(id);
-                        ns.Add(contact);
+                        result.Add(contact);
                     }
                 }
             }
 
-            return ns.ToString();
+            return result.ToString();
         }
 
 
         public static JArray GetContactsWithEmailtoJArray(string serverResponse, string email)
         {
-            var ns = new JArray();
+            var result = new JArray();
 
             JObject json;
 
@@ -109,7 +109,7 @@ namespace OutlookContactsParser
             }
             catch
             { 
-                return ns;
+                return result;
             }
 
 
@@ -129,7 +129,7 @@ namespace OutlookContactsParser
                             foreach (var mail in (JArray)cf["values"])
                                 if (mail["value"] != null && mail["value"].ToString().ToLower() == email.ToLower())
                                 {
-                                    ns.Add(contact);
+                                    result.Add(contact);
                                     found = true;
                                     break;
                                 }
@@ -139,7 +139,7 @@ namespace OutlookContactsParser
                 }
             }
 
-            return ns;
+            return result;
         }
 
         /// <summary>
@@ -148,13 +148,12 @@ namespace OutlookContactsParser
         /// </summary>
         public static JArray UnionContactsList(JArray s1, JArray s2)
         {
-            var ns = new JArray();
+            var result = new JArray();
             HashSet<string> idset = new HashSet<string>();
 
             if (s1 != null)
             {
-                var jarr = (JArray)s1;
-                foreach (var contact in jarr)
+                foreach (var contact in s1)
                 {
                     if (contact["id"] != null)
                     {
@@ -162,7 +161,7 @@ namespace OutlookContactsParser
                         if (id != "" && !idset.Contains(id))
                         {
                             idset.Add(id);
-                            ns.Add(contact);
+                            result.Add(contact);
                         }
                     }
                 }
@@ -170,8 +169,7 @@ namespace OutlookContactsParser
 
             if (s2 != null)
             {
-                var jarr = (JArray)s2;
-                foreach (var contact in jarr)
+                foreach (var contact in s2)
                 {
                     if (contact["id"] != null)
                     {
@@ -179,13 +177,13 @@ namespace OutlookContactsParser
                         if (id != "" && !idset.Contains(id))
                         {
                             idset.Add(id);
-                            ns.Add(contact);
+                            result.Add(contact);
                         }
                     }
                 }
             }
 
-            return ns;
+            return result;
         }
 
 
@@ -198,10 +196,10 @@ namespace OutlookContactsParser
         }
 
 
-        public static ContactDataAMOCRM GetContactFromRootJSon(string serverResponse, Dictionary<int, string> phones_enums, AmoCRM AmoCRM)
+        public static ContactDataAMOCRM GetContactFromRootJson(string serverResponse, Dictionary<int, string> phones_enums, AmoCRM AmoCRM)
         {
             var json = JObject.Parse(serverResponse);
-            ContactDataAMOCRM callerIDAMOCRM = new ContactDataAMOCRM();
+            ContactDataAMOCRM contact = new ContactDataAMOCRM();
             
             // The base URI is rebuilt from the saved account name, so an unsaved account change in
             // the settings window has no effect here.
@@ -216,9 +214,9 @@ namespace OutlookContactsParser
                 firstCompanyInfo = AmoCRM.GetCompanyInfo(json["_embedded"]["companies"][0]["id"].ToString(), URI);
             }            
 
-            callerIDAMOCRM.Parse(json, phones_enums, firstCompanyInfo);
+            contact.Parse(json, phones_enums, firstCompanyInfo);
 
-            return callerIDAMOCRM;
+            return contact;
         }
 
 
@@ -242,7 +240,7 @@ namespace OutlookContactsParser
             var json = JArray.Parse(contacts);
                 callback(json.Select(contact =>
                 {
-                    var callerIDAMOCRM = new ContactDataAMOCRM();
+                    var contactData = new ContactDataAMOCRM();
 
                     var URI = new Uri("https://" + Settings.Default.CRMAccount + ".amocrm.ru");
 
@@ -255,22 +253,22 @@ namespace OutlookContactsParser
                         firstCompanyInfo = AmoCRM.GetCompanyInfo(company["id"].ToString(), URI);
                     }
 
-                    callerIDAMOCRM.Parse((JObject)contact, phone_enums, firstCompanyInfo);
+                    contactData.Parse((JObject)contact, phone_enums, firstCompanyInfo);
 
-                    return callerIDAMOCRM;
+                    return contactData;
 
                 }).ToArray());
         }
 
 
-        public static void GetDetailedDescription(string contact, DetailedContactCallback callback)
+        public static void GetDetailedDescription(string contactXml, DetailedContactCallback callback)
         {
 
-            var calleridamocrm = new ContactDataAMOCRMEx();
-            var doc = XElement.Parse(contact);
-            calleridamocrm.Parse(doc);
+            var contact = new ContactDataAMOCRMEx();
+            var doc = XElement.Parse(contactXml);
+            contact.Parse(doc);
 
-            callback(calleridamocrm);
+            callback(contact);
         }
 
 
@@ -279,7 +277,7 @@ namespace OutlookContactsParser
             var doc = XElement.Parse(serverResponse);
             var deals = doc.Element("deals");
 
-            XElement ns = new XElement("deals");
+            XElement result = new XElement("deals");
 
             foreach (var deal in deals.Elements("deal"))
             {
@@ -291,12 +289,12 @@ namespace OutlookContactsParser
                     // twice.
                     if (c.Value.ToLower() == id.ToLower())
                     {
-                        ns.Add(deal);
+                        result.Add(deal);
                     }
                 }
             }
 
-            return ns.ToString();
+            return result.ToString();
         }
 
         internal static string GetUsers(string serverResponse)

@@ -60,7 +60,6 @@ namespace OutlookContactsParser
 
 		private void Ignore_Button_Click(object sender, RoutedEventArgs e)
 		{
-			var b = (System.Windows.Controls.Button)sender;
 
 		}
 
@@ -83,7 +82,7 @@ namespace OutlookContactsParser
 				// does nothing.
 				if (tbiMails.IsSelected || tbiAttachments.IsSelected) {
 					var emailTB = (TextBlock)parent.FindName("ContactExEmail");
-					var _compEmail = emailTB.Text.ToLower();
+					var shownEmail = emailTB.Text.ToLower();
 					var model = (AccordeonModel)this.DataContext;
 
 					// Compares the lowercased on-screen text to the lowercased stored Email.
@@ -91,7 +90,7 @@ namespace OutlookContactsParser
 						var exContact = c as ContactDataAMOCRMEx;
 						if (exContact != null) {
 
-							if ((exContact.Email ?? "").ToLower() == _compEmail) {
+							if ((exContact.Email ?? "").ToLower() == shownEmail) {
 								ThisAddIn.Instance.taskPaneControl.HandleClientsFromCache(exContact);
 
 								tbiMails.UpdateLayout();
@@ -108,14 +107,14 @@ namespace OutlookContactsParser
 
 		private void ListViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			var sendr = (sender as ListViewItem);
-			var dealdata = sendr.DataContext as DealDataAMOCRM;
+			var listViewItem = (sender as ListViewItem);
+			var dealdata = listViewItem.DataContext as DealDataAMOCRM;
 			if (dealdata != null) {
 				// The account name from settings becomes the subdomain; the deal's Id selects its
 				// page.
-				var uriCompany = new Uri(string.Format(@"https://{0}.amocrm.ru/leads/detail/{1}", Settings.Default.CRMAccount,
+				var dealUri = new Uri(string.Format(@"https://{0}.amocrm.ru/leads/detail/{1}", Settings.Default.CRMAccount,
 							dealdata.Id));
-				Process.Start(new ProcessStartInfo(uriCompany.AbsoluteUri));
+				Process.Start(new ProcessStartInfo(dealUri.AbsoluteUri));
 			}
 		}
 	}
@@ -220,9 +219,9 @@ namespace OutlookContactsParser
 		{
 
 			var data = (ContactDataAMOCRMEx)parameter;
-			var uriCompany =
+			var contactUri =
 				new Uri(string.Format("https://{0}.amocrm.ru/contacts/detail/{1}", Settings.Default.CRMAccount, data.id));
-			Process.Start(new ProcessStartInfo(uriCompany.AbsoluteUri));
+			Process.Start(new ProcessStartInfo(contactUri.AbsoluteUri));
 		}
 	}
 	public class KeyInputCombobox : System.Windows.Controls.ComboBox
