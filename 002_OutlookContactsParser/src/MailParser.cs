@@ -421,80 +421,80 @@ namespace OutlookContactsParser
             // found within the cap adds 0.
             foreach (NameBodyCandidate namecandidate in names.inner)
             {
-                int minDst1 = 50;
-                int minDst2 = 50;
-                int minDst3 = 50;
-                int minDst4 = 50;
+                int distToEmail = 50;
+                int distToJob = 50;
+                int distToPhone = 50;
+                int distToOrganization = 50;
                 foreach (Tuple<int, int> pos in namecandidate.positions)
                 {
-                    minDst1 = emailpositions.FindNearest(pos, minDst1);
-                    minDst2 = jobspositions.FindNearest(pos, minDst2);
-                    minDst3 = phonepositions.FindNearest(pos, minDst3);
-                    minDst4 = organizationspositions.FindNearest(pos, minDst4);
+                    distToEmail = emailpositions.FindNearest(pos, distToEmail);
+                    distToJob = jobspositions.FindNearest(pos, distToJob);
+                    distToPhone = phonepositions.FindNearest(pos, distToPhone);
+                    distToOrganization = organizationspositions.FindNearest(pos, distToOrganization);
                 }
-                namecandidate.score += 200 - ((minDst1 + minDst2 + minDst4 + minDst3));
+                namecandidate.score += 200 - ((distToEmail + distToJob + distToOrganization + distToPhone));
             }
             foreach (EmailBodyCandidate emailcandidate in emails.Values)
             {
-                int minDst1 = 50;
-                int minDst2 = 50;
-                int minDst3 = 50;
-                int minDst4 = 50;
+                int distToName = 50;
+                int distToJob = 50;
+                int distToPhone = 50;
+                int distToOrganization = 50;
                 foreach (Tuple<int, int> pos in emailcandidate.positions)
                 {
-                    minDst1 = namepositions.FindNearest(pos, minDst1);
-                    minDst2 = jobspositions.FindNearest(pos, minDst2);
-                    minDst3 = phonepositions.FindNearest(pos, minDst3);
-                    minDst4 = organizationspositions.FindNearest(pos, minDst4);
+                    distToName = namepositions.FindNearest(pos, distToName);
+                    distToJob = jobspositions.FindNearest(pos, distToJob);
+                    distToPhone = phonepositions.FindNearest(pos, distToPhone);
+                    distToOrganization = organizationspositions.FindNearest(pos, distToOrganization);
                 }
-                emailcandidate.score += 200 - ((minDst1 + minDst2 + minDst3 + minDst4));
+                emailcandidate.score += 200 - ((distToName + distToJob + distToPhone + distToOrganization));
             }
             foreach (PhoneBodyCandidate phonecandidate in phones.Values)
             {
-                int minDst1 = 50;
-                int minDst2 = 50;
-                int minDst3 = 50;
-                int minDst4 = 50;
+                int distToName = 50;
+                int distToJob = 50;
+                int distToEmail = 50;
+                int distToOrganization = 50;
                 // The label distance has a cap of 10 and is weighted by 10. A label at distance 0
                 // adds 100, and one at distance 10 or more adds nothing.
-                int minDst5 = 10;
+                int distToPhoneLabel = 10;
                 foreach (Tuple<int, int> pos in phonecandidate.positions)
                 {
-                    minDst1 = namepositions.FindNearest(pos, minDst1);
-                    minDst2 = jobspositions.FindNearest(pos, minDst2);
-                    minDst3 = emailpositions.FindNearest(pos, minDst3);
-                    minDst4 = organizationspositions.FindNearest(pos, minDst4);
+                    distToName = namepositions.FindNearest(pos, distToName);
+                    distToJob = jobspositions.FindNearest(pos, distToJob);
+                    distToEmail = emailpositions.FindNearest(pos, distToEmail);
+                    distToOrganization = organizationspositions.FindNearest(pos, distToOrganization);
                     // Only the start of the phone is measured against the label, since labels come
                     // before the number.
-                    minDst5 = phonemarkers.FindNearest(pos.Item1, pos.Item1, minDst5);
+                    distToPhoneLabel = phonemarkers.FindNearest(pos.Item1, pos.Item1, distToPhoneLabel);
                 }
-                phonecandidate.score += 200 - ((minDst3 + minDst2 + minDst1 + minDst4))+10*(10 - minDst5);
+                phonecandidate.score += 200 - ((distToEmail + distToJob + distToName + distToOrganization))+10*(10 - distToPhoneLabel);
             }
             // Jobs and organizations have a single span, so they are measured once rather than per
             // position.
             foreach (JobsBodyCandidate jobscandidate in jobs)
             {
-                int minDst1 = 50;
-                int minDst2 = 50;
-                int minDst3 = 50;
-                int minDst4 = 50;
-                minDst1 = namepositions.FindNearest(jobscandidate.begin, jobscandidate.end, minDst1);
-                minDst3 = phonepositions.FindNearest(jobscandidate.begin, jobscandidate.end, minDst3);
-                minDst2 = emailpositions.FindNearest(jobscandidate.begin, jobscandidate.end, minDst2);
-                minDst4 = organizationspositions.FindNearest(jobscandidate.begin, jobscandidate.end, minDst4);
-                jobscandidate.score += 200 - ((minDst2 + minDst3 + minDst1 + minDst4));
+                int distToName = 50;
+                int distToEmail = 50;
+                int distToPhone = 50;
+                int distToOrganization = 50;
+                distToName = namepositions.FindNearest(jobscandidate.begin, jobscandidate.end, distToName);
+                distToPhone = phonepositions.FindNearest(jobscandidate.begin, jobscandidate.end, distToPhone);
+                distToEmail = emailpositions.FindNearest(jobscandidate.begin, jobscandidate.end, distToEmail);
+                distToOrganization = organizationspositions.FindNearest(jobscandidate.begin, jobscandidate.end, distToOrganization);
+                jobscandidate.score += 200 - ((distToEmail + distToPhone + distToName + distToOrganization));
             }
             foreach (OrganizationBodyCandidate organizationscandidate in organizations)
             {
-                int minDst1 = 50;
-                int minDst2 = 50;
-                int minDst3 = 50;
-                int minDst4 = 50;
-                minDst1 = namepositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, minDst1);
-                minDst3 = phonepositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, minDst3);
-                minDst2 = emailpositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, minDst2);
-                minDst4 = jobspositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, minDst4);
-                organizationscandidate.score += 200 - ((minDst2 + minDst3 + minDst1 + minDst4));
+                int distToName = 50;
+                int distToEmail = 50;
+                int distToPhone = 50;
+                int distToJob = 50;
+                distToName = namepositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, distToName);
+                distToPhone = phonepositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, distToPhone);
+                distToEmail = emailpositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, distToEmail);
+                distToJob = jobspositions.FindNearest(organizationscandidate.begin, organizationscandidate.end, distToJob);
+                organizationscandidate.score += 200 - ((distToEmail + distToPhone + distToName + distToJob));
             }
 
 
