@@ -98,8 +98,8 @@ namespace OutlookContactsParser
             // Converts DayOfWeek to a Monday-based index, so Sunday is 6 and Monday is 0.
             weekday_number =
                 localDate1.DayOfWeek == DayOfWeek.Sunday ?
-                6 : (int)date1.ToLocalTime().DayOfWeek - 1;
-            int span_days = (date1.ToLocalTime().Date - date2.ToLocalTime().Date).Days;
+                6 : (int)localDate1.DayOfWeek - 1;
+            int span_days = (localDate1.Date - date2.ToLocalTime().Date).Days;
             // True when date2 is on or before date1's day, but no earlier than that week's Monday.
             return 0 <= span_days && span_days <= weekday_number;
         }
